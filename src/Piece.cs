@@ -3,11 +3,12 @@ using System.Collections.Generic;
 
 public enum ePieceColor
 {
-	Red =0,
-	Blue,
+	Blue =0,
+	Red,
 	Green,
 	Yellow,
-	White
+	White,
+	Total
 }
 
 public class Piece : MonoBehaviour

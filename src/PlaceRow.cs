@@ -4,7 +4,8 @@ using System.Collections.Generic;
 public enum eRowType
 {
 	Starting = 0,
-	TowardsHome
+	TowardsHome,
+	Normal
 }
 //---------------------------------------------
 public class PlaceRow : MonoBehaviour
@@ -89,7 +90,7 @@ public class PlaceRow : MonoBehaviour
 			go.transform.parent = thisTransform;
 		}
 
-		if(rType == eRowType.Starting)
+		if(rType == eRowType.Normal)
 		{
 			for(int i=(listPlaces.Count-1); i>0;i--)
 			{

@@ -1,0 +1,127 @@
+// Stand-in for the Parse .NET SDK's Parse.ParseObject (cloud backend, not rebuilt): rows kept in memory and in <persistentDataPath>/parse.json.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Parse
+{
+	public class ParseObject
+	{
+		static string loadedPath;
+		static Dictionary<string, List<Dictionary<string, object>>> tables;
+		static int lastId;
+		static readonly object sync = new object();
+
+		readonly Dictionary<string, object> fields = new Dictionary<string, object>();
+		public string ClassName { get; private set; }
+		public string ObjectId { get; private set; }
+
+		public ParseObject(string className)
+		{
+			ClassName = className;
+		}
+
+		public object this[string key]
+		{
+			get { return fields[key]; }
+			set { fields[key] = value; }
+		}
+
+		public T Get<T>(string key)
+		{
+			object v = fields[key];
+			if (typeof(T) == typeof(DateTime) && v is string)
+				return (T)(object)DateTime.Parse((string)v, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+			return (T)Convert.ChangeType(v, typeof(T), CultureInfo.InvariantCulture);
+		}
+
+		public Task SaveAsync()
+		{
+			lock (sync) {
+				List<Dictionary<string, object>> rows = Table(ClassName);
+				Dictionary<string, object> row = ObjectId == null ? null : rows.Find(r => ObjectId.Equals(r["objectId"]));
+				if (row == null) {
+					ObjectId = "obj" + (++lastId).ToString("D7");
+					row = new Dictionary<string, object> { { "objectId", ObjectId } };
+					rows.Add(row);
+				}
+				foreach (KeyValuePair<string, object> kv in fields)
+					row[kv.Key] = Stored(kv.Value);
+				File.WriteAllText(DataFile(), JsonSerializer.Serialize(tables));
+			}
+			return Task.CompletedTask;
+		}
+
+		public static ParseQuery<ParseObject> GetQuery(string className)
+		{
+			return new ParseQuery<ParseObject>(className);
+		}
+
+		internal static List<ParseObject> Rows(string className)
+		{
+			lock (sync) {
+				return Table(className).Select(r => {
+					ParseObject o = new ParseObject(className);
+					o.ObjectId = (string)r["objectId"];
+					foreach (KeyValuePair<string, object> kv in r)
+						if (kv.Key != "objectId") o.fields[kv.Key] = kv.Value;
+					return o;
+				}).ToList();
+			}
+		}
+
+		internal bool Has(string key, out object value)
+		{
+			return fields.TryGetValue(key, out value);
+		}
+
+		static object Stored(object v)
+		{
+			if (v is DateTime) return ((DateTime)v).ToUniversalTime().ToString("o", CultureInfo.InvariantCulture);
+			if (v is int || v is short || v is byte) return Convert.ToInt64(v);
+			if (v is float) return Convert.ToDouble(v);
+			return v;
+		}
+
+		static string DataFile()
+		{
+			return Path.Combine(Application.persistentDataPath, "parse.json");
+		}
+
+		static List<Dictionary<string, object>> Table(string className)
+		{
+			if (loadedPath != Application.persistentDataPath) {
+				loadedPath = Application.persistentDataPath;
+				tables = new Dictionary<string, List<Dictionary<string, object>>>();
+				lastId = 0;
+				Directory.CreateDirectory(loadedPath);
+				if (File.Exists(DataFile())) {
+					using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(DataFile()))) {
+						foreach (JsonProperty table in doc.RootElement.EnumerateObject())
+							tables[table.Name] = table.Value.EnumerateArray().Select(r => r.EnumerateObject().ToDictionary(p => p.Name, p => Value(p.Value))).ToList();
+					}
+					lastId = tables.Values.SelectMany(t => t).Select(r => int.Parse(((string)r["objectId"]).Substring(3))).DefaultIfEmpty(0).Max();
+				}
+			}
+			if (!tables.ContainsKey(className)) tables[className] = new List<Dictionary<string, object>>();
+			return tables[className];
+		}
+
+		static object Value(JsonElement e)
+		{
+			switch (e.ValueKind) {
+			case JsonValueKind.String: return e.GetString();
+			case JsonValueKind.Number: long l; return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
+			case JsonValueKind.True: return true;
+			case JsonValueKind.False: return false;
+			case JsonValueKind.Null: return null;
+			default: return e.GetRawText();
+			}
+		}
+	}
+}

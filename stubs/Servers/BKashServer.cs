@@ -1,0 +1,43 @@
+// Stand-in for the bKash billing endpoint at payments.example (outside server, not rebuilt): answers the payments recorded for the POSTed "reference"; none unless a test adds one.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using UnityEngine;
+
+public static class BKashServer
+{
+	static readonly List<Dictionary<string, string>> payments = new List<Dictionary<string, string>>();
+
+	public static void Register()
+	{
+		WWW.RegisterHost("payments.example", Answer);
+	}
+
+	static string Answer(string url, string body)
+	{
+		string reference = (body ?? "").Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2 && p[0] == "reference")
+			.Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).FirstOrDefault();
+		return JsonSerializer.Serialize(payments.Where(p => p["reference"] == reference),
+			new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+	}
+
+	// Test hook: records a payment of amount Taka sent with this reference (the payer's mobile number).
+	public static void AddPayment(string reference, int amount)
+	{
+		payments.Add(new Dictionary<string, string> {
+			{ "trxId", (4000000000L + payments.Count + 1).ToString("X") },
+			{ "amount", amount.ToString(CultureInfo.InvariantCulture) },
+			{ "counter", (payments.Count + 1).ToString(CultureInfo.InvariantCulture) },
+			{ "currency", "BDT" },
+			{ "trxTimestamp", DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture) },
+			{ "receiver", "01700000000" },
+			{ "reference", reference },
+			{ "sender", reference },
+			{ "service", "Payment" },
+			{ "trxStatus", "0000" }
+		});
+	}
+}
