@@ -92,15 +92,12 @@ public class CoinStore : MonoBehaviour {
 		goTakaBalance.SetActive (!isInternational);
 		UpdateTkText ();
 				
-		CoinStoreRow[] rows = gameObject.GetComponentsInChildren<CoinStoreRow> ();
+		CoinStoreRow[] rows = gameObject.GetComponentsInChildren<CoinStoreRow> (true);
 		foreach (CoinStoreRow row in rows) 
 		{
 			row.Refresh();
 
-			if(row.prodId != ProductId.CoinFree && isInternational)
-			{
-				row.gameObject.SetActive(false);
-			}
+			row.gameObject.SetActive(row.prodId == ProductId.CoinFree || !isInternational);
 		}
 	}
 

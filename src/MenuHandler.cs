@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Parse;
 
 public class MenuHandler : MonoBehaviour
@@ -112,7 +113,7 @@ public class MenuHandler : MonoBehaviour
 			if (DataStatus == UserDataUpdateStatus.Updating) {
 				DataStatus = t.IsFaulted || t.IsCanceled ? UserDataUpdateStatus.NotUpdated : UserDataUpdateStatus.Updated;
 			}
-		});
+		}, TaskContinuationOptions.ExecuteSynchronously);
 	}
 
 	/* Regions and leaderboards */
@@ -134,7 +135,7 @@ public class MenuHandler : MonoBehaviour
 			}
 			row["Score"] = score;
 			row.SaveAsync();
-		});
+		}, TaskContinuationOptions.ExecuteSynchronously);
 	}
 
 	IEnumerator LoadRegionalScores()
@@ -193,10 +194,9 @@ public class MenuHandler : MonoBehaviour
 			lbScroller.AddScrollingItem(row.transform);
 			string prefix = (i + 1) + ". ";
 			string suffix = "  " + mapLevel.listHighScores[i].ToString("N0");
-			SetText(row, prefix + "..." + suffix);
 			FB.API("/v2.0/" + mapLevel.listHighScorerFbIds[i] + "?fields=first_name", Facebook.HttpMethod.GET, delegate(FBResult result) {
-				if (null == result.Error && null != row) {
-					SetText(row, prefix + Util.DeserializeJSONProfile(result.Text)["first_name"] + suffix);
+				if (null != row) {
+					SetText(row, prefix + (null == result.Error ? Util.DeserializeJSONProfile(result.Text)["first_name"] : "?") + suffix);
 				}
 			});
 		}

@@ -9,6 +9,9 @@ public static class Scenes
 		Application.RegisterScene(0, BuildLoader);
 		Application.RegisterScene(1, BuildMenu);
 		Application.RegisterScene(2, BuildGame);
+		Resources.RegisterPrefab("CoinStore", BuildCoinStore);
+		Resources.RegisterPrefab("PayOpt", BuildPayOpt);
+		Resources.RegisterPrefab("MsgInstruction", BuildMsgInstruction);
 	}
 
 	static void BuildCamera()
@@ -55,6 +58,76 @@ public static class Scenes
 	static void BuildMenu()
 	{
 		MenuHandler menu = BuildCommon();
+		GameObject go = menu.gameObject;
+		for (int i = 0; i < 3; i++) {
+			RegionCode code = (RegionCode)i;
+			tk2dUIItem item = Builder.Button("Map-" + code, null, null, "Clicked", null, -4 + 4 * i, 1);
+			item.sendMessageTarget = item.gameObject;
+			MapLevel level = item.gameObject.AddComponent<MapLevel>();
+			level.code = code;
+			level.spriteLock = Builder.Sprite("Lock-" + code, item.transform, "lock", 0, 0);
+			level.textName = Builder.Text("MapName-" + code, item.transform, "", 0, -1);
+			level.spritePhoto = Builder.Sprite("MapPhoto-" + code, item.transform, "photo", 0, 0.5f);
+			Builder.Button("Play-" + code, item.transform, null, null, "Play", 0, -2).gameObject.AddComponent<ButtonReg>().region = code;
+		}
+		CoinCreditDisplay credit = Builder.Add<CoinCreditDisplay>("CoinCredit", null, 4, 4.5f);
+		credit.textCoin = Builder.Text("CoinText", credit.transform, "", 0, 0);
+		Builder.Button("ButtonCoinStore", null, go, "ShowCoinStore", "Coin Store", 6, 4.5f);
+		menu.textCoinGain = Builder.Text("CoinGain", null, "", 4, 3.8f);
+		menu.textCoinGain.gameObject.SetActive(false);
+
+		menu.goLeaderboard = Builder.Go("LeaderboardPanel", null, 0, 0);
+		menu.lbScroller = Builder.Add<ScreenScroller>("LeaderboardList", menu.goLeaderboard.transform, 0, 0);
+		Builder.Button("ButtonCloseLeaderboard", menu.goLeaderboard.transform, go, "HideLeaderboard", "X", 3, 3);
+		menu.goLeaderboard.SetActive(false);
+
+		menu.goMobileNumBox = Builder.Go("MobileNumBox", null, 0, 0);
+		Builder.Text("MobileNumPrompt", menu.goMobileNumBox.transform, "bKash mobile number:", 0, 1);
+		menu.inputMobileNum = Builder.Add<tk2dUITextInput>("MobileNumInput", menu.goMobileNumBox.transform, 0, 0);
+		Builder.Button("ButtonMobileOk", menu.goMobileNumBox.transform, go, "MobileNumGiven", "OK", 0, -1);
+		menu.goMobileNumBox.SetActive(false);
+		Builder.Add<TestCoinStore>("TestCoinStore", null, 0, 0);
+	}
+
+	static GameObject BuildCoinStore()
+	{
+		CoinStore store = Builder.Add<CoinStore>("CoinStore", null, 0, 0);
+		GameObject go = store.gameObject;
+		store.goTakaBalance = Builder.Go("TakaBalance", go.transform, 0, 3);
+		Builder.Text("TakaBalanceText", store.goTakaBalance.transform, "", 0, 0);
+		string[] methods = { "BuyPackFree", "BuyPack1", "BuyPack2", "BuyPack3" };
+		for (int i = 0; i < 4; i++) {
+			ProductId id = ProductId.CoinFree + i;
+			CoinStoreRow row = Builder.Add<CoinStoreRow>("Row-" + id, go.transform, 0, 2 - i);
+			row.prodId = id;
+			row.textCoin = Builder.Text("Coins-" + id, row.transform, "", -2, 0);
+			row.textPrice = Builder.Text("Price-" + id, row.transform, "", 0, 0);
+			Builder.Button(methods[i], row.transform, go, methods[i], "Buy", 2, 0);
+		}
+		Builder.Button("ButtonCloseStore", go.transform, go, "Close", "X", 3, 3.5f);
+		return go;
+	}
+
+	static GameObject BuildPayOpt()
+	{
+		MessageBox box = Builder.Box("PayOpt", "Coin Store", "How do you want to pay?");
+		box.gameObject.AddComponent<PayOpt>();
+		box.buttonAccept.gameObject.SetActive(false);
+		Builder.Button("ButtonPayCard", box.panelTransform, box.gameObject, "PayIntlCardClicked", "Card", -1, -0.5f);
+		Builder.Button("ButtonPayBKash", box.panelTransform, box.gameObject, "PayBKashClicked", "bKash", 1, -0.5f);
+		return box.gameObject;
+	}
+
+	static GameObject BuildMsgInstruction()
+	{
+		MessageBox box = Builder.Box("MsgInstruction", "bKash", "");
+		box.buttonAccept.gameObject.SetActive(false);
+		MsgInstruction instruction = box.gameObject.AddComponent<MsgInstruction>();
+		instruction.msgPanel = box.panelTransform.gameObject;
+		instruction.buttonPrev = Builder.Button("ButtonPrev", box.transform, box.gameObject, "PrevClicked", "<", -2, -2);
+		instruction.buttonNext = Builder.Button("ButtonNext", box.transform, box.gameObject, "NextClicked", ">", 2, -2);
+		instruction.buttonDone = Builder.Button("ButtonDone", box.transform, box.gameObject, "DoneClicked", "Done", 0, -2);
+		return box.gameObject;
 	}
 
 	static void BuildGame()

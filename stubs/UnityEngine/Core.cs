@@ -100,7 +100,12 @@ namespace UnityEngine
 			Engine.Collect(this, typeof(T), found, true);
 			return found.Count > 0 ? (T)found[0] : null;
 		}
-		public T[] GetComponentsInChildren<T>() where T : Component { return (T[])GetComponentsInChildren(typeof(T)); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
+		{
+			List<Component> found = new List<Component>();
+			Engine.Collect(this, typeof(T), found, false, includeInactive);
+			return (T[])Engine.TypedArray(typeof(T), found);
+		}
 		public Component[] GetComponentsInChildren(Type type)
 		{
 			List<Component> found = new List<Component>();
@@ -216,15 +221,15 @@ namespace UnityEngine
 			return arr;
 		}
 
-		internal static void Collect(GameObject go, Type type, List<Component> found, bool firstOnly)
+		internal static void Collect(GameObject go, Type type, List<Component> found, bool firstOnly, bool includeInactive = false)
 		{
-			if (!go.activeInHierarchy) return;
+			if (!includeInactive && !go.activeInHierarchy) return;
 			foreach (Component c in go.components)
 			{
 				if (firstOnly && found.Count > 0) return;
 				if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			foreach (Transform t in go.transform.children) Collect(t.gameObject, type, found, firstOnly);
+			foreach (Transform t in go.transform.children) Collect(t.gameObject, type, found, firstOnly, includeInactive);
 		}
 
 		static MethodInfo Method(Type type, string name)

@@ -71,8 +71,10 @@ namespace StandIn
 
 		static GameObject Find<T>(string name) where T : Component
 		{
-			foreach (GameObject go in Engine.objects)
+			List<GameObject> objects = Engine.objects;
+			for (int i = objects.Count - 1; i >= 0; i--)	// the newest first: a popup lies over older objects
 			{
+				GameObject go = objects[i];
 				if (go.name != name || go.destroyed || !go.activeInHierarchy || go.GetComponent<T>() == null) continue;
 				Collider col = go.GetComponent<Collider>();
 				if (col == null || col.enabled) return go;
