@@ -4,7 +4,7 @@ public static class GameUtil
 {
 	public static void Tk2dLocalizedText(tk2dTextMesh textMesh, TextMesh banglaTextMesh, string text, LanguageCode language)
 	{
-		bool bangla = language == LanguageCode.BN;
+		bool bangla = language == LanguageCode.BN && Language.CurrentLanguage() == LanguageCode.BN;
 		if (bangla && null == banglaTextMesh) {
 			banglaTextMesh = new GameObject(textMesh.name + "Bangla").AddComponent<TextMesh>();
 			banglaTextMesh.transform.parent = textMesh.transform;

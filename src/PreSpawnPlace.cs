@@ -18,6 +18,7 @@ public class PreSpawnPlace : MonoBehaviour
 	public void CreatePieces(ePieceColor color)
 	{
 		pColor = color;
+		emo.name = "EmoIcon-" + color;
 		for (int i = 0; i < listPieces.Count; i++) {
 			listPieces[i].index = i;
 			listPieces[i].name = "Piece-" + color + "-" + i;

@@ -1,0 +1,27 @@
+using Xunit;
+using Player = StandIn.Player;
+
+public class StartTests : GameTest
+{
+	[Fact]
+	public void BuildAccessCheckRefusesAndLoadsNothing()
+	{
+		Start(0);
+		Wait(3);
+		Assert.True(Shown("You are not allowed to use this"));
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MenuHandler)));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuLoader)));
+	}
+
+	[Fact]
+	public void GameSceneSignsInJoinsARoomAndGivesMeTheFirstRoll()
+	{
+		SignIn(2);
+		GameController gc = GameController.instance;
+		Assert.Equal("Player", FbHandler.username);
+		Assert.Equal(ePieceColor.Blue, gc.myPieceColor);
+		Assert.Equal(ePieceColor.Blue, gc.turnColor);
+		Assert.True(gc.GameClientInstance.IsMyTurn);
+		Assert.True(gc.GameClientInstance.CurrentRoom.CustomProperties["as"].ToString().Contains(GameController.strBotFbID));
+	}
+}
