@@ -35,9 +35,20 @@ namespace StandIn
 			{
 				tk2dTextMesh tm = go.GetComponent<tk2dTextMesh>();
 				TextMesh um = go.GetComponent<TextMesh>();
+				if (!OnScreen(go)) continue;
 				if (tm != null) tm.line.Show(go, tm.text);
 				if (um != null) um.line.Show(go, um.text);
 			}
+		}
+
+		// Inside the main camera's view: what the game moved off screen is not seen.
+		static bool OnScreen(GameObject go)
+		{
+			Camera cam = Camera.main;
+			if (cam == null) return true;
+			Vector3 d = go.transform.position - cam.transform.position;
+			float half = cam.orthographicSize + 0.5f;
+			return Math.Abs(d.y) <= half && Math.Abs(d.x) <= half * Screen.width / Screen.height;
 		}
 
 		public static void Reset()
@@ -126,7 +137,7 @@ namespace StandIn
 			StringBuilder sb = new StringBuilder();
 			foreach (GameObject go in Engine.objects)
 			{
-				if (go.destroyed || !go.activeInHierarchy) continue;
+				if (go.destroyed || !go.activeInHierarchy || !OnScreen(go)) continue;
 				tk2dTextMesh tm = go.GetComponent<tk2dTextMesh>();
 				TextMesh um = go.GetComponent<TextMesh>();
 				string text = tm != null ? tm.text : um != null ? um.text : null;
