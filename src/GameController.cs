@@ -253,6 +253,7 @@ public class GameController : MonoBehaviour {
 								MenuHandler.myProfile.Lost++;							
 							}
 							MenuHandler.myProfile.TotalPlayed++;
+							UpdateScores();
 							int score =InGameLeaderboard.instance.GetScore(myPieceColor);
 							MenuHandler.myProfile.TotalPoints+=score;
 							MenuHandler.DataStatus=UserDataUpdateStatus.NotUpdated;

@@ -141,7 +141,8 @@ namespace StandIn
 				tk2dTextMesh tm = go.GetComponent<tk2dTextMesh>();
 				TextMesh um = go.GetComponent<TextMesh>();
 				string text = tm != null ? tm.text : um != null ? um.text : null;
-				if (Find<tk2dUIItem>(go.name) == go) sb.AppendLine("[button] " + go.name);
+				Vector3 p = go.transform.position;
+				if (Find<tk2dUIItem>(go.name) == go) sb.AppendLine("[button] " + go.name + string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0})", p.x, p.y));
 				else if (Find<tk2dUITextInput>(go.name) == go) sb.AppendLine("[input] " + go.name);
 				else if (!string.IsNullOrEmpty(text)) sb.AppendLine(go.name + ": " + text.Replace("\r\n", " / ").Replace("\n", " / "));
 			}
