@@ -141,6 +141,8 @@ public class BkashConnector : MonoBehaviour
 						bKashBalance["Reference"] = transaction.reference;
 						bKashBalance["Sender"] = transaction.sender;
 						bKashBalance["Service"] = transaction.service;
+						transaction.amountLeft = transaction.amount;
+						transaction.parseRow = bKashBalance;
 						bKashBalance.SaveAsync().ContinueWith(c => {
 							if (!c.IsCanceled)
 							{

@@ -43,7 +43,7 @@ public class FbHandler : MonoBehaviour
         }
         set
         {
-            if (value > localHighScore)
+            if (value > LocalHighScore)
                 localHighScore = value;
 
             PlayerPrefs.SetInt("_LocalHighScore_", localHighScore);

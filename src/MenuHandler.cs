@@ -27,15 +27,10 @@ public class MenuHandler : MonoBehaviour
 	public tk2dTextMesh textCoinGain;			// both: "+N" shown when coins are added
 
 	MessageBox msgPrompt;
-	MessageBox msgInvite;
-	MessageBox msgAsked;
 	MessageBox msgWait;
 	bool profileLoading = false;
 	bool signedInDone = false;
-	string invitedRoom = string.Empty;
-	string invitedBy = string.Empty;
-	string askerId = string.Empty;
-	int askedCoins = 0;
+	Dictionary<MessageBox, string[]> requestBoxes = new Dictionary<MessageBox, string[]>();	// each request's box and its data
 	List<GameObject> lbRows = new List<GameObject>();
 
 	void Awake()
@@ -294,16 +289,14 @@ public class MenuHandler : MonoBehaviour
 
 	public void InvitedToJoin(string room, string friend)
 	{
-		invitedRoom = room;
-		invitedBy = friend;
-		msgInvite = Box(MessageBoxEvent.None, "INVITE_TITLE", Fmt("INVITE_MSG", friend), "JOIN_BUTTON", "InviteAccepted");
+		requestBoxes[Box(MessageBoxEvent.None, "INVITE_TITLE", Fmt("INVITE_MSG", friend), "JOIN_BUTTON", "InviteAccepted")] = new string[] { room, friend };
 	}
 
-	void InviteAccepted()
+	void InviteAccepted(tk2dUIItem button)
 	{
-		msgInvite.Cancelled();
-		GameController.invitedRoomName = invitedRoom;
-		GameController.inviterName = invitedBy;
+		string[] request = TakeRequest(button);
+		GameController.invitedRoomName = request[0];
+		GameController.inviterName = request[1];
 		GameController.bInviteAccepted = true;
 		// an open game joins the room when its client reaches the lobby
 		if (null == GameController.instance) {
@@ -320,20 +313,33 @@ public class MenuHandler : MonoBehaviour
 
 	public void CoinAskedFor(int coins, string id, string name)
 	{
-		askedCoins = coins;
-		askerId = id;
-		msgAsked = Box(MessageBoxEvent.None, "COINS_TITLE", Fmt("ASKED_MSG", name, coins), "SEND_BUTTON", "GiftCoins");
+		requestBoxes[Box(MessageBoxEvent.None, "COINS_TITLE", Fmt("ASKED_MSG", name, coins), "SEND_BUTTON", "GiftCoins")] = new string[] { id, coins.ToString() };
 	}
 
-	void GiftCoins()
+	void GiftCoins(tk2dUIItem button)
 	{
-		msgAsked.Cancelled();
-		if (CoinStore.CoinCredit < askedCoins) {
-			NotEnoughCoins(askedCoins);
+		string[] request = TakeRequest(button);
+		int coins = int.Parse(request[1]);
+		if (CoinStore.CoinCredit < coins) {
+			NotEnoughCoins(coins);
 			return;
 		}
-		FB.AppRequest(Language.Get("GIFT_REQ_MSG"), new string[] { askerId }, data: "gift_coins:" + askedCoins);
-		CoinStore.CoinCredit -= askedCoins;
+		FB.AppRequest(Language.Get("GIFT_REQ_MSG"), new string[] { request[0] }, data: "gift_coins:" + coins);
+		CoinStore.CoinCredit -= coins;
+	}
+
+	// the request of the box whose button was clicked; the box closes.
+	string[] TakeRequest(tk2dUIItem button)
+	{
+		Transform tr = button.transform;
+		while (null == tr.GetComponent<MessageBox>()) {
+			tr = tr.parent;
+		}
+		MessageBox box = tr.GetComponent<MessageBox>();
+		string[] request = requestBoxes[box];
+		requestBoxes.Remove(box);
+		box.Cancelled();
+		return request;
 	}
 
 	/* bKash */

@@ -19,6 +19,18 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		Fresh(Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid().ToString("N")));
+	}
+
+	// A new run of the program on the same data folder.
+	protected static void Restart()
+	{
+		Assert.Empty(Player.Errors);
+		Fresh(Application.persistentDataPath);
+	}
+
+	static void Fresh(string dataPath)
+	{
 		if (null == initial) {
 			LudoFriendsMain.Setup();
 			initial = new List<KeyValuePair<FieldInfo, object>>();
@@ -49,7 +61,7 @@ public abstract class GameTest : IDisposable
 				pair.Key.SetValue(null, value);
 			}
 		}
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = dataPath;
 		Player.Reset();
 		FB.Reset();
 		LoadBalancingClient.ResetServer();

@@ -1,5 +1,7 @@
 // Stand-in for Unity's engine core (UnityEngine.Object/GameObject/Component/MonoBehaviour/Transform): plain scene graph and lifecycle, not the real engine.
 using System;
+using System.Runtime.ExceptionServices;
+using System.Threading.Tasks;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -419,8 +421,34 @@ namespace UnityEngine
 			return all;
 		}
 
-		internal static void Frame()
+		// Continuations (ContinueWith) that game code starts on the main loop run there at the next frame, in order.
+		sealed class MainLoopScheduler : TaskScheduler
 		{
+			List<Task> queued = new List<Task>();
+			protected override void QueueTask(Task task) { lock (queued) queued.Add(task); }
+			protected override bool TryExecuteTaskInline(Task task, bool wasQueued) { return TryExecuteTask(task); }
+			protected override IEnumerable<Task> GetScheduledTasks() { lock (queued) return queued.ToArray(); }
+			internal void RunQueued()
+			{
+				Task[] tasks;
+				lock (queued) { tasks = queued.ToArray(); queued.Clear(); }
+				foreach (Task t in tasks) TryExecuteTask(t);
+			}
+		}
+		static MainLoopScheduler mainLoop = new MainLoopScheduler();
+
+		internal static void OnMainLoop(Action action)
+		{
+			Task task = new Task(action);
+			task.RunSynchronously(mainLoop);
+			if (task.IsFaulted) ExceptionDispatchInfo.Capture(task.Exception.InnerException).Throw();
+		}
+
+		internal static void Frame() { OnMainLoop(FrameWork); }
+
+		static void FrameWork()
+		{
+			mainLoop.RunQueued();
 			frame++;
 			time = frame * Step;
 			if (pendingLevel >= 0)
@@ -458,6 +486,7 @@ namespace UnityEngine
 			time = 0;
 			pendingLevel = -1;
 			pendingOp = null;
+			mainLoop = new MainLoopScheduler();
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace StandIn
 			PlayerPrefs.Reload();
 		}
 
-		public static void LoadScene(int index) { Engine.LoadLevel(index); }
+		public static void LoadScene(int index) { Engine.OnMainLoop(() => Engine.LoadLevel(index)); }
 
 		public static void Frame()
 		{
@@ -103,9 +103,12 @@ namespace StandIn
 			GameObject go = Find<tk2dUIItem>(name);
 			if (go == null) return false;
 			tk2dUIItem item = go.GetComponent<tk2dUIItem>();
-			Send(item.sendMessageTarget, item.SendMessageOnDownMethodName, item);
-			Send(item.sendMessageTarget, item.SendMessageOnUpMethodName, item);
-			Send(item.sendMessageTarget, item.SendMessageOnClickMethodName, item);
+			Engine.OnMainLoop(() =>
+			{
+				Send(item.sendMessageTarget, item.SendMessageOnDownMethodName, item);
+				Send(item.sendMessageTarget, item.SendMessageOnUpMethodName, item);
+				Send(item.sendMessageTarget, item.SendMessageOnClickMethodName, item);
+			});
 			return true;
 		}
 
@@ -115,7 +118,7 @@ namespace StandIn
 			if (go == null) return false;
 			tk2dUITextInput input = go.GetComponent<tk2dUITextInput>();
 			input.Text = text + "\n";
-			Send(input.sendMessageTarget, input.SendMessageOnTextChangeMethodName, input);
+			Engine.OnMainLoop(() => Send(input.sendMessageTarget, input.SendMessageOnTextChangeMethodName, input));
 			return true;
 		}
 
