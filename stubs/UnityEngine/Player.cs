@@ -145,11 +145,19 @@ namespace StandIn
 				TextMesh um = go.GetComponent<TextMesh>();
 				string text = tm != null ? tm.text : um != null ? um.text : null;
 				Vector3 p = go.transform.position;
-				if (Find<tk2dUIItem>(go.name) == go) sb.AppendLine("[button] " + go.name + string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0})", p.x, p.y));
+				if (Find<tk2dUIItem>(go.name) == go) sb.AppendLine("[button] " + go.name + string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0})", p.x, p.y) + Sprites(go));
 				else if (Find<tk2dUITextInput>(go.name) == go) sb.AppendLine("[input] " + go.name);
 				else if (!string.IsNullOrEmpty(text)) sb.AppendLine(go.name + ": " + text.Replace("\r\n", " / ").Replace("\n", " / "));
 			}
 			return sb.ToString();
+		}
+
+		// the sprites a button shows (e.g. a piece's spinner when it can move)
+		static string Sprites(GameObject go)
+		{
+			List<string> names = new List<string>();
+			foreach (tk2dBaseSprite sprite in go.GetComponentsInChildren<tk2dBaseSprite>()) names.Add(sprite.CurrentSprite.name);
+			return names.Count == 0 ? "" : " {" + string.Join(", ", names) + "}";
 		}
 
 		public static void Run(int scene, TextReader input)
