@@ -9,22 +9,15 @@ public static class Prefabs
 		Resources.RegisterPrefab("PlaceRow", () => Builder.Add<PlaceRow>("PlaceRow", null, 0, 0).gameObject);
 		Resources.RegisterPrefab("PiecePlace", BuildPiecePlace);
 		Resources.RegisterPrefab("PreSpawnPlace", BuildPreSpawnPlace);
-		Resources.RegisterPrefab("HomeEffect", () => Sprite("HomeEffect", null, "home_effect", 0, 0).gameObject);
+		Resources.RegisterPrefab("HomeEffect", () => Builder.Sprite("HomeEffect", null, "home_effect", 0, 0).gameObject);
 		Resources.RegisterPrefab("MessageBox", () => Builder.Box("MessageBox", "", "").gameObject);
 		Resources.RegisterPrefab("FbLoginButton", () => Builder.Button("ButtonFbLogin", null, null, null, "Sign in with Facebook", 0, 0).gameObject);
-	}
-
-	static tk2dSprite Sprite(string name, Transform parent, string spriteName, float x, float y)
-	{
-		tk2dSprite sprite = Builder.Sprite(name, parent, spriteName, x, y);
-		sprite.scale = Vector3.one;
-		return sprite;
 	}
 
 	static GameObject BuildPiecePlace()
 	{
 		PiecePlace place = Builder.Add<PiecePlace>("PiecePlace", null, 0, 0);
-		place.spriteMain = Sprite("Main", place.transform, "place", 0, 0);
+		place.spriteMain = Builder.Sprite("Main", place.transform, "place", 0, 0);
 		place.gameObject.AddComponent<AudioSource>();
 		return place.gameObject;
 	}
@@ -33,7 +26,7 @@ public static class Prefabs
 	{
 		PreSpawnPlace spawner = Builder.Add<PreSpawnPlace>("PreSpawnPlace", null, 0, 0);
 		Transform tr = spawner.transform;
-		Sprite("Yard", tr, "yard", 0, 0);
+		Builder.Sprite("Yard", tr, "yard", 0, 0);
 		for (int i = 0; i < 4; i++) {
 			tk2dUIItem item = Builder.Button("Piece", tr, null, null, null, i % 2 == 0 ? -0.9f : 0.9f, i < 2 ? 0.9f : -0.9f);
 			item.sendMessageTarget = item.gameObject;
@@ -42,15 +35,15 @@ public static class Prefabs
 			Piece piece = item.gameObject.AddComponent<Piece>();
 			item.gameObject.AddComponent<AudioSource>();
 			piece.touchCollider = item.GetComponent<BoxCollider>();
-			piece.spriteShadow = Sprite("Shadow", item.transform, "shadow", 0.05f, -0.05f);
-			piece.spriteMain = Sprite("Main", item.transform, "blue", 0, 0);
+			piece.spriteShadow = Builder.Sprite("Shadow", item.transform, "shadow", 0.05f, -0.05f);
+			piece.spriteMain = Builder.Sprite("Main", item.transform, "blue", 0, 0);
 			piece.goSpinner = Builder.Go("Spinner", item.transform, 0, 0);
-			Sprite("Spin1", piece.goSpinner.transform, "spinner", 0, 0);
-			Sprite("Spin2", piece.goSpinner.transform, "spinner", 0, 0);
+			Builder.Sprite("Spin1", piece.goSpinner.transform, "spinner", 0, 0);
+			Builder.Sprite("Spin2", piece.goSpinner.transform, "spinner", 0, 0);
 			piece.objHomeEffect = Resources.Load("HomeEffect");
 			spawner.listPieces.Add(piece);
 		}
-		spawner.spritePhoto = Sprite("Photo", tr, "photo", 0, 0);
+		spawner.spritePhoto = Builder.Sprite("Photo", tr, "photo", 0, 0);
 		spawner.textName = Builder.Text("Name", tr, "", 0, 1.6f);
 		tk2dUIItem emoItem = Builder.Button("EmoIcon", tr, null, "EmoClicked", null, 0, -1.6f);
 		emoItem.sendMessageTarget = emoItem.gameObject;
