@@ -101,27 +101,14 @@ namespace Parse
 				lastId = 0;
 				Directory.CreateDirectory(loadedPath);
 				if (File.Exists(DataFile())) {
-					using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(DataFile()))) {
-						foreach (JsonProperty table in doc.RootElement.EnumerateObject())
-							tables[table.Name] = table.Value.EnumerateArray().Select(r => r.EnumerateObject().ToDictionary(p => p.Name, p => Value(p.Value))).ToList();
-					}
+					Dictionary<string, object> stored = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(File.ReadAllText(DataFile()));
+					foreach (KeyValuePair<string, object> table in stored)
+						tables[table.Key] = ((List<object>)table.Value).Cast<Dictionary<string, object>>().ToList();
 					lastId = tables.Values.SelectMany(t => t).Select(r => int.Parse(((string)r["objectId"]).Substring(3))).DefaultIfEmpty(0).Max();
 				}
 			}
 			if (!tables.ContainsKey(className)) tables[className] = new List<Dictionary<string, object>>();
 			return tables[className];
-		}
-
-		static object Value(JsonElement e)
-		{
-			switch (e.ValueKind) {
-			case JsonValueKind.String: return e.GetString();
-			case JsonValueKind.Number: long l; return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-			case JsonValueKind.True: return true;
-			case JsonValueKind.False: return false;
-			case JsonValueKind.Null: return null;
-			default: return e.GetRawText();
-			}
 		}
 	}
 }
