@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Encodings.Web;
-using System.Text.Json;
 using UnityEngine;
 
 public static class BKashServer
@@ -20,8 +18,7 @@ public static class BKashServer
 	{
 		string reference = (body ?? "").Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2 && p[0] == "reference")
 			.Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).FirstOrDefault();
-		return JsonSerializer.Serialize(payments.Where(p => p["reference"] == reference),
-			new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+		return Facebook.MiniJSON.Json.Serialize(payments.Where(p => p["reference"] == reference).ToList());
 	}
 
 	// Test hook: records a payment of amount Taka sent with this reference (the payer's mobile number).
