@@ -53,6 +53,7 @@ public class RoomTests : GameTest
 	// The other client writes itself into the first free colour slot of "as" (with the turn), as AssignMeColor's save does.
 	void TakeFreeColour()
 	{
+		other.Service();
 		string[] slots = other.CurrentRoom.CustomProperties["as"].ToString().Split(';');
 		slots[Array.IndexOf(slots, "")] = OtherFb + "-" + other.LocalPlayer.ID;
 		Set("as", string.Join(";", slots), "tc", other.CurrentRoom.CustomProperties["tc"]);

@@ -1,10 +1,25 @@
-// Stand-in for the Facebook Unity SDK's FB class and delegates (sign-in and Graph API are outside services, not rebuilt): one local user; requests between local users kept in memory.
+// Stand-in for the Facebook Unity SDK's FB class and delegates (sign-in and Graph API are outside services, not rebuilt): one local
+// user; the users who signed in (each other's friends) and the app requests between them kept in facebook.json in the servers' folder.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook;
 using Facebook.MiniJSON;
+using StandIn;
 using UnityEngine;
+
+internal class FbServer
+{
+	internal class Request { public string Id, FromId, FromName, ToId, Message, Data; }
+	public Dictionary<string, string> Users = new Dictionary<string, string>();
+	public List<Request> Requests = new List<Request>();
+	public long LastRequestId = 1000000000000000;
+
+	internal static R Do<R>(Func<FbServer, R> op)
+	{
+		return ServerFolder.Use<FbServer, R>("facebook.json", op);
+	}
+}
 
 public delegate void FacebookDelegate(FBResult result);
 public delegate void InitDelegate();
@@ -17,11 +32,6 @@ public static class FB
 	public static string DeepLink;
 	public static readonly List<string> Posts = new List<string>();
 
-	class Request { public string Id, FromId, FromName, ToId, Message, Data; }
-	static readonly List<Request> requests = new List<Request>();
-	static readonly Dictionary<string, string> names = new Dictionary<string, string>();
-	static long lastRequestId = 1000000000000000;
-
 	public static bool IsInitialized { get; private set; }
 	public static string UserId { get; private set; } = "";
 	public static bool IsLoggedIn { get { return UserId != ""; } }
@@ -32,8 +42,6 @@ public static class FB
 		UserId = "";
 		DeepLink = null;
 		Posts.Clear();
-		requests.Clear();
-		names.Clear();
 	}
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
@@ -45,7 +53,7 @@ public static class FB
 	public static void Login(string scope = "", FacebookDelegate callback = null)
 	{
 		UserId = LocalUserId;
-		names[UserId] = LocalUserName;
+		FbServer.Do(s => s.Users[LocalUserId] = LocalUserName);
 		if (callback != null) callback(Result(new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", UserId } }));
 	}
 
@@ -77,13 +85,13 @@ public static class FB
 		FBResult result;
 		if (!IsLoggedIn) result = new FBResult(null, "Not logged in");
 		else {
-			if (to == null || to.Length == 0) to = Friends().ToArray();
-			if (to.Length == 0) result = Result(new Dictionary<string, object> { { "cancelled", true } });
-			else {
-				string id = (++lastRequestId).ToString();
-				foreach (string toId in to) AddRequest(id, UserId, names[UserId], toId, message, data);
-				result = Result(new Dictionary<string, object> { { "request", id }, { "to", to.Cast<object>().ToList() } });
-			}
+			result = FbServer.Do(s => {
+				if (to == null || to.Length == 0) to = Friends(s).ToArray();
+				if (to.Length == 0) return Result(new Dictionary<string, object> { { "cancelled", true } });
+				string id = (++s.LastRequestId).ToString();
+				foreach (string toId in to) AddRequest(s, id, UserId, s.Users[UserId], toId, message, data);
+				return Result(new Dictionary<string, object> { { "request", id }, { "to", to.Cast<object>().ToList() } });
+			});
 		}
 		if (callback != null) callback(result);
 	}
@@ -91,52 +99,51 @@ public static class FB
 	// Test hook: a request from another (local) user to toId; returns its request id.
 	public static string AddRequest(string fromId, string fromName, string toId, string message, string data)
 	{
-		return AddRequest((++lastRequestId).ToString(), fromId, fromName, toId, message, data);
+		return FbServer.Do(s => AddRequest(s, (++s.LastRequestId).ToString(), fromId, fromName, toId, message, data));
 	}
 
-	static string AddRequest(string id, string fromId, string fromName, string toId, string message, string data)
+	static string AddRequest(FbServer s, string id, string fromId, string fromName, string toId, string message, string data)
 	{
-		names[fromId] = fromName;
-		requests.Add(new Request { Id = id, FromId = fromId, FromName = fromName, ToId = toId, Message = message, Data = data });
+		s.Users[fromId] = fromName;
+		s.Requests.Add(new FbServer.Request { Id = id, FromId = fromId, FromName = fromName, ToId = toId, Message = message, Data = data });
 		return id;
 	}
 
 	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
 	{
-		FBResult result = IsLoggedIn ? Answer(query.Split('?')[0].Replace("/v2.0/", "/").Trim('/').Split('/'), method) : new FBResult(null, "An active access token must be used");
+		FBResult result = IsLoggedIn ? FbServer.Do(s => Answer(s, query.Split('?')[0].Replace("/v2.0/", "/").Trim('/').Split('/'), method)) : new FBResult(null, "An active access token must be used");
 		if (callback != null) callback(result ?? new FBResult(null, "Unknown path"));
 	}
 
-	static FBResult Answer(string[] path, HttpMethod method)
+	static FBResult Answer(FbServer s, string[] path, HttpMethod method)
 	{
 		if (path.Length == 2 && path[1] == "picture" && method == HttpMethod.GET)
 			return new FBResult(null) { Texture = new Texture2D(128, 128) };
 		if (path.Length == 2 && path[0] == "me" && path[1] == "apprequests" && method == HttpMethod.GET)
-			return Result(new Dictionary<string, object> { { "data", requests.Where(r => r.ToId == UserId).Select(RequestJson).Cast<object>().ToList() } });
+			return Result(new Dictionary<string, object> { { "data", s.Requests.Where(r => r.ToId == UserId).Select(RequestJson).Cast<object>().ToList() } });
 		if (path.Length != 1) return null;
 		if (path[0] == "me" && method == HttpMethod.GET) {
-			List<object> friends = Friends().Select(id => (object)(names.ContainsKey(id)
-				? new Dictionary<string, object> { { "id", id }, { "name", names[id] } } : new Dictionary<string, object> { { "id", id } })).ToList();
-			return Result(new Dictionary<string, object> { { "id", UserId }, { "first_name", names[UserId] }, { "friends", new Dictionary<string, object> { { "data", friends } } } });
+			List<object> friends = Friends(s).Select(id => (object)new Dictionary<string, object> { { "id", id }, { "name", s.Users[id] } }).ToList();
+			return Result(new Dictionary<string, object> { { "id", UserId }, { "first_name", s.Users[UserId] }, { "friends", new Dictionary<string, object> { { "data", friends } } } });
 		}
 		string[] ids = path[0].Split('_');
-		Request request = requests.Find(r => r.Id == ids[0] && r.ToId == (ids.Length > 1 ? ids[1] : UserId));
+		FbServer.Request request = s.Requests.Find(r => r.Id == ids[0] && r.ToId == (ids.Length > 1 ? ids[1] : UserId));
 		if (request != null && method == HttpMethod.DELETE) {
-			requests.Remove(request);
+			s.Requests.Remove(request);
 			return new FBResult("true");
 		}
 		if (request != null && method == HttpMethod.GET) return Result(RequestJson(request));
-		if (names.ContainsKey(path[0]) && method == HttpMethod.GET)
-			return Result(new Dictionary<string, object> { { "id", path[0] }, { "first_name", names[path[0]] } });
+		if (s.Users.ContainsKey(path[0]) && method == HttpMethod.GET)
+			return Result(new Dictionary<string, object> { { "id", path[0] }, { "first_name", s.Users[path[0]] } });
 		return null;
 	}
 
-	static IEnumerable<string> Friends()
+	static IEnumerable<string> Friends(FbServer s)
 	{
-		return requests.SelectMany(r => new[] { r.FromId, r.ToId }).Where(id => id != UserId).Distinct();
+		return s.Users.Keys.Where(id => id != UserId);
 	}
 
-	static Dictionary<string, object> RequestJson(Request r)
+	static Dictionary<string, object> RequestJson(FbServer.Request r)
 	{
 		return new Dictionary<string, object> {
 			{ "id", r.Id + "_" + r.ToId },

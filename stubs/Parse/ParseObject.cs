@@ -1,22 +1,16 @@
-// Stand-in for the Parse .NET SDK's Parse.ParseObject (cloud backend, not rebuilt): rows kept in memory and in <persistentDataPath>/parse.json.
+// Stand-in for the Parse .NET SDK's Parse.ParseObject (cloud backend, not rebuilt): rows kept in parse.json in the servers' folder, read by each query and written by each save.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
-using UnityEngine;
+using StandIn;
 
 namespace Parse
 {
 	public class ParseObject
 	{
-		static string loadedPath;
-		static Dictionary<string, List<Dictionary<string, object>>> tables;
-		static int lastId;
-		static readonly object sync = new object();
-
 		readonly Dictionary<string, object> fields = new Dictionary<string, object>();
 		public string ClassName { get; private set; }
 		public string ObjectId { get; private set; }
@@ -42,18 +36,20 @@ namespace Parse
 
 		public Task SaveAsync()
 		{
-			lock (sync) {
-				List<Dictionary<string, object>> rows = Table(ClassName);
+			ServerFolder.Update("parse.json", text => {
+				Dictionary<string, List<Dictionary<string, object>>> tables = Tables(text);
+				List<Dictionary<string, object>> rows = Table(tables, ClassName);
 				Dictionary<string, object> row = ObjectId == null ? null : rows.Find(r => ObjectId.Equals(r["objectId"]));
 				if (row == null) {
-					ObjectId = "obj" + (++lastId).ToString("D7");
+					int lastId = tables.Values.SelectMany(t => t).Select(r => int.Parse(((string)r["objectId"]).Substring(3))).DefaultIfEmpty(0).Max();
+					ObjectId = "obj" + (lastId + 1).ToString("D7");
 					row = new Dictionary<string, object> { { "objectId", ObjectId } };
 					rows.Add(row);
 				}
 				foreach (KeyValuePair<string, object> kv in fields)
 					row[kv.Key] = Stored(kv.Value);
-				File.WriteAllText(DataFile(), JsonSerializer.Serialize(tables));
-			}
+				return JsonSerializer.Serialize(tables);
+			});
 			return Task.CompletedTask;
 		}
 
@@ -64,15 +60,15 @@ namespace Parse
 
 		internal static List<ParseObject> Rows(string className)
 		{
-			lock (sync) {
-				return Table(className).Select(r => {
-					ParseObject o = new ParseObject(className);
-					o.ObjectId = (string)r["objectId"];
-					foreach (KeyValuePair<string, object> kv in r)
-						if (kv.Key != "objectId") o.fields[kv.Key] = kv.Value;
-					return o;
-				}).ToList();
-			}
+			List<Dictionary<string, object>> rows = null;
+			ServerFolder.Update("parse.json", text => { rows = Table(Tables(text), className); return null; });
+			return rows.Select(r => {
+				ParseObject o = new ParseObject(className);
+				o.ObjectId = (string)r["objectId"];
+				foreach (KeyValuePair<string, object> kv in r)
+					if (kv.Key != "objectId") o.fields[kv.Key] = kv.Value;
+				return o;
+			}).ToList();
 		}
 
 		internal bool Has(string key, out object value)
@@ -88,25 +84,17 @@ namespace Parse
 			return v;
 		}
 
-		static string DataFile()
+		static Dictionary<string, List<Dictionary<string, object>>> Tables(string text)
 		{
-			return Path.Combine(Application.persistentDataPath, "parse.json");
+			Dictionary<string, List<Dictionary<string, object>>> tables = new Dictionary<string, List<Dictionary<string, object>>>();
+			if (text.Length > 0)
+				foreach (KeyValuePair<string, object> table in (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(text))
+					tables[table.Key] = ((List<object>)table.Value).Cast<Dictionary<string, object>>().ToList();
+			return tables;
 		}
 
-		static List<Dictionary<string, object>> Table(string className)
+		static List<Dictionary<string, object>> Table(Dictionary<string, List<Dictionary<string, object>>> tables, string className)
 		{
-			if (loadedPath != Application.persistentDataPath) {
-				loadedPath = Application.persistentDataPath;
-				tables = new Dictionary<string, List<Dictionary<string, object>>>();
-				lastId = 0;
-				Directory.CreateDirectory(loadedPath);
-				if (File.Exists(DataFile())) {
-					Dictionary<string, object> stored = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(File.ReadAllText(DataFile()));
-					foreach (KeyValuePair<string, object> table in stored)
-						tables[table.Key] = ((List<object>)table.Value).Cast<Dictionary<string, object>>().ToList();
-					lastId = tables.Values.SelectMany(t => t).Select(r => int.Parse(((string)r["objectId"]).Substring(3))).DefaultIfEmpty(0).Max();
-				}
-			}
 			if (!tables.ContainsKey(className)) tables[className] = new List<Dictionary<string, object>>();
 			return tables[className];
 		}

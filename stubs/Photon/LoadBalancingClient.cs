@@ -1,6 +1,6 @@
-// Stand-in for Exit Games' Photon LoadBalancingClient (SDK, not rebuilt) and its master/game server: the rooms live
-// in this process and every client shares them. No socket: each op is done by the server at once, while the
-// client's answers, state changes and events wait in its queue until its Service() hands them out.
+// Stand-in for Exit Games' Photon LoadBalancingClient (SDK, not rebuilt): no socket; each op is done at once by the game server
+// stand-in (GameServer, shared through the servers' folder), while the client's answers and state changes wait in its queue until
+// its Service() hands them out, with the events that the server keeps for its player.
 using System;
 using System.Collections.Generic;
 
@@ -10,13 +10,9 @@ namespace ExitGames.Client.Photon.LoadBalancing
 	{
 		public enum ServerConnection { MasterServer, GameServer, NameServer }
 
-		static List<Room> rooms = new List<Room>();
-		static int roomsCreated;
-
 		public static void ResetServer()
 		{
-			rooms.Clear();
-			roomsCreated = 0;
+			GameServer.Reset();
 		}
 
 		public string AppId;
@@ -64,6 +60,26 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			foreach (Action action in now) {
 				action();
 			}
+			Room room = CurrentRoom;
+			if (room == null) {
+				return;
+			}
+			int me = LocalPlayer.ID;
+			GameServer.RoomState shared = null;
+			List<EventData> events = GameServer.Do(s => {
+				shared = s.Find(room.Name);
+				GameServer.PlayerState player = shared == null ? null : shared.Get(me);
+				if (player != null && !player.Inactive && GameServer.Now - player.Seen > TimeSpan.TicksPerSecond) {
+					player.Seen = GameServer.Now;
+				}
+				return s.Take(room.Name, me);
+			});
+			if (shared != null) {
+				room.Load(shared);
+			}
+			foreach (EventData ev in events) {
+				OnEvent(ev);
+			}
 		}
 
 		public virtual void OnOperationResponse(OperationResponse operationResponse)
@@ -88,7 +104,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		public bool OpJoinRandomRoom()
 		{
-			return Join(rooms.Find(r => r.IsOpen && r.IsVisible && r.HasSpace), OperationCode.JoinRandomGame, ErrorCode.NoRandomMatchFound, 0);
+			return Join(s => s.Rooms.Find(r => r.Open && r.Visible && r.HasSpace()), OperationCode.JoinRandomGame, ErrorCode.NoRandomMatchFound, 0);
 		}
 
 		public bool OpJoinRoom(string roomName)
@@ -98,61 +114,58 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		public bool OpJoinRoom(string roomName, bool createIfNotExists)
 		{
-			Room room = rooms.Find(r => r.Name == roomName);
-			if (room == null && createIfNotExists) {
-				room = NewRoom(roomName, true, true, 0);
-			}
-			return Join(room, OperationCode.JoinGame, ErrorCode.GameDoesNotExist, 0);
+			return Join(s => s.Find(roomName) ?? (createIfNotExists ? s.NewRoom(roomName, true, true, 0) : null), OperationCode.JoinGame, ErrorCode.GameDoesNotExist, 0);
 		}
 
 		public bool OpJoinRoom(string roomName, int actorNumber)
 		{
-			return Join(rooms.Find(r => r.Name == roomName), OperationCode.JoinGame, ErrorCode.GameDoesNotExist, actorNumber);
+			return Join(s => s.Find(roomName), OperationCode.JoinGame, ErrorCode.GameDoesNotExist, actorNumber);
 		}
 
 		public bool OpCreateRoom(string roomName, bool isVisible, bool isOpen, byte maxPlayers)
 		{
-			if (roomName != null && rooms.Exists(r => r.Name == roomName)) {
-				return Join(null, OperationCode.CreateGame, ErrorCode.GameIdAlreadyExists, 0);
-			}
-			return Join(NewRoom(roomName, isVisible, isOpen, maxPlayers), OperationCode.CreateGame, ErrorCode.Ok, 0);
+			return Join(s => roomName != null && s.Find(roomName) != null ? null : s.NewRoom(roomName, isVisible, isOpen, maxPlayers),
+				OperationCode.CreateGame, ErrorCode.GameIdAlreadyExists, 0);
 		}
 
-		Room NewRoom(string roomName, bool isVisible, bool isOpen, byte maxPlayers)
-		{
-			Room room = new Room(roomName ?? "Room" + (++roomsCreated), isVisible, isOpen, maxPlayers);
-			rooms.Add(room);
-			return room;
-		}
-
-		bool Join(Room room, byte opCode, short notFound, int actorNumber)
+		bool Join(Func<GameServer, GameServer.RoomState> pick, byte opCode, short notFound, int actorNumber)
 		{
 			if (CurrentRoom != null) {
 				return false;
 			}
 			short error = notFound;
-			Player player = room == null ? null : room.GetPlayer(actorNumber);
-			if (player != null && player.IsInactive) {
-				player.IsInactive = false;
-			}
-			else if (room != null) {
-				error = !room.IsOpen ? ErrorCode.GameClosed : !room.HasSpace ? ErrorCode.GameFull : ErrorCode.Ok;
-				player = error != ErrorCode.Ok ? null : new Player { ID = ++room.lastActorId, Name = PlayerName };
-			}
-			if (player == null) {
+			int id = 0;
+			GameServer.RoomState joined = GameServer.Do(s => {
+				GameServer.RoomState room = pick(s);
+				GameServer.PlayerState player = room == null ? null : room.Get(actorNumber);
+				if (player != null && player.Inactive) {
+					player.Inactive = false;
+				}
+				else if (room != null) {
+					error = !room.Open ? ErrorCode.GameClosed : !room.HasSpace() ? ErrorCode.GameFull : ErrorCode.Ok;
+					player = error != ErrorCode.Ok ? null : new GameServer.PlayerState { Id = ++room.LastActor, Name = PlayerName };
+				}
+				if (player == null) {
+					return null;
+				}
+				player.Seen = GameServer.Now;
+				room.Players.RemoveAll(p => p.Id == player.Id);
+				room.Players.Add(player);
+				if (room.Get(room.Master) == null || room.Get(room.Master).Inactive) {
+					room.Master = player.Id;
+				}
+				s.SendToOthers(room, player.Id, EventCode.Join, null);
+				id = player.Id;
+				return room;
+			});
+			if (joined == null) {
 				Later(() => OnOperationResponse(new OperationResponse { OperationCode = opCode, ReturnCode = error, DebugMessage = "join failed" }));
 				return true;
 			}
-			player.room = room;
-			player.client = this;
-			room.Players[player.ID] = player;
-			if (room.GetPlayer(room.MasterClientId) == null || room.GetPlayer(room.MasterClientId).IsInactive) {
-				room.MasterClientId = player.ID;
-			}
-			room.SendToOthers(player, new EventData { Code = EventCode.Join });
+			Room mine = new Room(this, joined);
 			Later(() => {
-				CurrentRoom = room;
-				LocalPlayer = player;
+				CurrentRoom = mine;
+				LocalPlayer = mine.GetPlayer(id);
 				Server = ServerConnection.GameServer;
 				State = ClientState.Joined;
 				OnOperationResponse(new OperationResponse { OperationCode = opCode, ReturnCode = ErrorCode.Ok });
@@ -172,25 +185,16 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				return false;
 			}
 			Player me = LocalPlayer;
-			if (willComeBack) {
-				me.IsInactive = true;
-			}
-			else {
-				room.Players.Remove(me.ID);
-			}
-			Player next = null;
-			foreach (Player p in room.Players.Values) {
-				if (!p.IsInactive && (next == null || p.ID < next.ID)) {
-					next = p;
+			GameServer.RoomState shared = GameServer.Do(s => {
+				GameServer.RoomState r = s.Find(room.Name);
+				if (r != null && r.Get(me.ID) != null) {
+					s.Leave(r, me.ID, willComeBack);
 				}
+				return r;
+			});
+			if (shared != null) {
+				room.Load(shared);
 			}
-			if (next == null) {
-				rooms.Remove(room);
-			}
-			else if (room.MasterClientId == me.ID) {
-				room.MasterClientId = next.ID;
-			}
-			room.SendToOthers(me, new EventData { Code = EventCode.Leave });
 			Later(() => {
 				CurrentRoom = null;
 				Server = ServerConnection.MasterServer;
@@ -201,18 +205,37 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		public bool OpSetCustomPropertiesOfRoom(Hashtable propertiesToSet)
 		{
-			if (CurrentRoom == null) {
+			Room room = CurrentRoom;
+			if (room == null) {
 				return false;
 			}
-			Hashtable changed = new Hashtable();
 			foreach (KeyValuePair<object, object> kv in propertiesToSet) {
-				CurrentRoom.CustomProperties[kv.Key] = kv.Value;
-				changed[kv.Key] = kv.Value;
+				room.CustomProperties[kv.Key] = kv.Value;
 			}
-			EventData ev = new EventData { Code = EventCode.PropertiesChanged };
-			ev.Parameters[ParameterCode.Properties] = changed;
-			CurrentRoom.SendToOthers(LocalPlayer, ev);
+			List<GameServer.Prop> changed = GameServer.ToProps(propertiesToSet);
+			int me = LocalPlayer.ID;
+			GameServer.Do(s => {
+				GameServer.RoomState r = s.Find(room.Name);
+				if (r != null) {
+					r.Props.RemoveAll(p => changed.Exists(c => c.Key == p.Key));
+					r.Props.AddRange(changed);
+					s.SendToOthers(r, me, EventCode.PropertiesChanged, changed);
+				}
+				return r;
+			});
 			return true;
+		}
+
+		internal void SetRoomFlags(Room room)
+		{
+			GameServer.Do(s => {
+				GameServer.RoomState r = s.Find(room.Name);
+				if (r != null) {
+					r.Open = room.IsOpen;
+					r.Visible = room.IsVisible;
+				}
+				return r;
+			});
 		}
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for Exit Games' Photon LoadBalancing SDK (Room.cs, Player.cs, not rebuilt): one Room object is the game
-// server's room and every client in it shares it; each Player belongs to the client that joined as it.
+// Stand-in for Exit Games' Photon LoadBalancing SDK (Room.cs, Player.cs, not rebuilt): a client's copy of its room on the game
+// server, brought up to date from the server each time the client's Service() runs; setting IsOpen or IsVisible goes to the server.
 using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon.LoadBalancing
@@ -10,7 +10,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		public string Name { get; set; }
 		public bool IsInactive { get; internal set; }
 		internal Room room;
-		internal LoadBalancingClient client;
 
 		public bool IsMasterClient {
 			get { return room != null && room.MasterClientId == ID; }
@@ -20,30 +19,35 @@ namespace ExitGames.Client.Photon.LoadBalancing
 	public class Room
 	{
 		public string Name { get; internal set; }
-		public bool IsOpen { get; set; }
-		public bool IsVisible { get; set; }
 		public byte MaxPlayers { get; internal set; }
 		public int MasterClientId { get; internal set; }
 		public Dictionary<int, Player> Players { get; private set; }
 		public Hashtable CustomProperties { get; private set; }
-		internal int lastActorId;
+		internal LoadBalancingClient client;
+		bool open, visible;
 
-		internal Room(string name, bool isVisible, bool isOpen, byte maxPlayers)
+		internal Room(LoadBalancingClient client, GameServer.RoomState state)
 		{
-			Name = name;
-			IsVisible = isVisible;
-			IsOpen = isOpen;
-			MaxPlayers = maxPlayers;
+			this.client = client;
+			Name = state.Name;
+			MaxPlayers = state.Max;
 			Players = new Dictionary<int, Player>();
 			CustomProperties = new Hashtable();
+			Load(state);
+		}
+
+		public bool IsOpen {
+			get { return open; }
+			set { open = value; client.SetRoomFlags(this); }
+		}
+
+		public bool IsVisible {
+			get { return visible; }
+			set { visible = value; client.SetRoomFlags(this); }
 		}
 
 		public int PlayerCount {
 			get { return Players.Count; }
-		}
-
-		internal bool HasSpace {
-			get { return MaxPlayers == 0 || PlayerCount < MaxPlayers; }
 		}
 
 		public Player GetPlayer(int id)
@@ -53,13 +57,23 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			return player;
 		}
 
-		internal void SendToOthers(Player sender, EventData ev)
+		// the server's state of this room; the Player objects (the local one above all) are kept
+		internal void Load(GameServer.RoomState state)
 		{
-			foreach (Player p in Players.Values) {
-				if (p != sender && !p.IsInactive) {
-					LoadBalancingClient client = p.client;
-					client.Later(() => client.OnEvent(ev));
-				}
+			open = state.Open;
+			visible = state.Visible;
+			MasterClientId = state.Master;
+			Dictionary<int, Player> players = new Dictionary<int, Player>();
+			foreach (GameServer.PlayerState p in state.Players) {
+				Player player = GetPlayer(p.Id) ?? new Player { ID = p.Id, room = this };
+				player.Name = p.Name;
+				player.IsInactive = p.Inactive;
+				players[p.Id] = player;
+			}
+			Players = players;
+			CustomProperties.Clear();
+			foreach (KeyValuePair<object, object> kv in GameServer.ToHashtable(state.Props)) {
+				CustomProperties[kv.Key] = kv.Value;
 			}
 		}
 	}
