@@ -149,8 +149,9 @@ namespace ExitGames.Client.Photon.LoadBalancing
 					return null;
 				}
 				player.Seen = GameServer.Now;
-				room.Players.RemoveAll(p => p.Id == player.Id);
-				room.Players.Add(player);
+				if (room.Get(player.Id) == null) {
+					room.Players.Add(player);
+				}
 				if (room.Get(room.Master) == null || room.Get(room.Master).Inactive) {
 					room.Master = player.Id;
 				}

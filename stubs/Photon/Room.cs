@@ -23,7 +23,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		public int MasterClientId { get; internal set; }
 		public Dictionary<int, Player> Players { get; private set; }
 		public Hashtable CustomProperties { get; private set; }
-		internal LoadBalancingClient client;
+		readonly LoadBalancingClient client;
 		bool open, visible;
 
 		internal Room(LoadBalancingClient client, GameServer.RoomState state)
