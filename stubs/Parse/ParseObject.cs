@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Json;
 using System.Threading.Tasks;
 using StandIn;
 
@@ -48,7 +47,7 @@ namespace Parse
 				}
 				foreach (KeyValuePair<string, object> kv in fields)
 					row[kv.Key] = Stored(kv.Value);
-				return JsonSerializer.Serialize(tables);
+				return Facebook.MiniJSON.Json.Serialize(tables);
 			});
 			return Task.CompletedTask;
 		}
