@@ -1,5 +1,5 @@
 // Stand-in for Exit Games' Photon LoadBalancing SDK (LoadBalancingPeer.cs, not rebuilt): the codes of the operations,
-// errors, events and parameters that this in-process game server uses.
+// errors, events and parameters that the game server stand-in uses.
 namespace ExitGames.Client.Photon.LoadBalancing
 {
 	public enum ClientState

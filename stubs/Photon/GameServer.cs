@@ -44,6 +44,16 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			});
 		}
 
+		// An op on one room: change runs only when the server has the room; the room as the server has it is returned.
+		internal static RoomState InRoom(string name, Action<GameServer, RoomState> change)
+		{
+			return Do(s => {
+				RoomState room = s.Find(name);
+				if (room != null) change(s, room);
+				return room;
+			});
+		}
+
 		internal static void Reset()
 		{
 			ServerFolder.Delete(File);

@@ -186,12 +186,10 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				return false;
 			}
 			Player me = LocalPlayer;
-			GameServer.RoomState shared = GameServer.Do(s => {
-				GameServer.RoomState r = s.Find(room.Name);
-				if (r != null && r.Get(me.ID) != null) {
+			GameServer.RoomState shared = GameServer.InRoom(room.Name, (s, r) => {
+				if (r.Get(me.ID) != null) {
 					s.Leave(r, me.ID, willComeBack);
 				}
-				return r;
 			});
 			if (shared != null) {
 				room.Load(shared);
@@ -215,27 +213,19 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			}
 			List<GameServer.Prop> changed = GameServer.ToProps(propertiesToSet);
 			int me = LocalPlayer.ID;
-			GameServer.Do(s => {
-				GameServer.RoomState r = s.Find(room.Name);
-				if (r != null) {
-					r.Props.RemoveAll(p => changed.Exists(c => c.Key == p.Key));
-					r.Props.AddRange(changed);
-					s.SendToOthers(r, me, EventCode.PropertiesChanged, changed);
-				}
-				return r;
+			GameServer.InRoom(room.Name, (s, r) => {
+				r.Props.RemoveAll(p => changed.Exists(c => c.Key == p.Key));
+				r.Props.AddRange(changed);
+				s.SendToOthers(r, me, EventCode.PropertiesChanged, changed);
 			});
 			return true;
 		}
 
 		internal void SetRoomFlags(Room room)
 		{
-			GameServer.Do(s => {
-				GameServer.RoomState r = s.Find(room.Name);
-				if (r != null) {
-					r.Open = room.IsOpen;
-					r.Visible = room.IsVisible;
-				}
-				return r;
+			GameServer.InRoom(room.Name, (s, r) => {
+				r.Open = room.IsOpen;
+				r.Visible = room.IsVisible;
 			});
 		}
 	}
