@@ -487,14 +487,13 @@ public class BanglaANSI : MonoBehaviour
 							(int)nextChar == (int)BN_ANSI.SSA &&
 							(int)nextChar1 == (int)BN_ANSI.HASANT &&
 							(int)nextChar2 == (int)BN_ANSI.NA) {
-					charsANSI[i - 1] = BN_ANSI.KA_HASANT_SSA_HASANT_MA;
-					charsANSI[i] = BN_ANSI.NONE;
+					charsANSI[i - 1] = BN_ANSI.KA_HASANT_SSA;
+					charsANSI[i] = BN_ANSI.HASANT_NA_SIDE;
 					skipCount = 3;
 				} else if ((int)nextChar == (int)BN_ANSI.KA &&
 							(int)nextChar1 == (int)BN_ANSI.HASANT &&
 							(int)nextChar2 == (int)BN_ANSI.RA) {
-					charsANSI[i - 1] = BN_ANSI.HASANT_KA_HASANT_RA;
-					charsANSI[i] = BN_ANSI.NONE;
+					charsANSI[i] = BN_ANSI.HASANT_KA_HASANT_RA;
 					skipCount = 3;
 				} else if ((int)lastChar == (int)BN_ANSI.KA &&
 							(int)nextChar == (int)BN_ANSI.TA) {
@@ -743,7 +742,7 @@ public class BanglaANSI : MonoBehaviour
 					skipCount = 1;
 				} else if ((int)lastChar == (int)BN_ANSI.SA &&
 							(int)nextChar == (int)BN_ANSI.KHA) {
-					charsANSI[i - 1] = BN_ANSI.SA_HASANT_THA;
+					charsANSI[i - 1] = BN_ANSI.SA_HASANT_KHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
 				} else if ((int)lastChar == (int)BN_ANSI.SA &&
@@ -763,9 +762,9 @@ public class BanglaANSI : MonoBehaviour
 					skipCount = 1;
 				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
 							(int)nextChar == (int)BN_ANSI.PHA) {
-					charsANSI[i - 1] = BN_ANSI.SA_HASANT_TA;
-					charsANSI[i] = BN_ANSI.NONE;
-					skipCount = 1;
+					charsANSI[i - 1] = BN_ANSI.SHA;
+					charsANSI[i] = BN_ANSI.HASANT;
+					skipCount = 0;
 				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
 							(int)nextChar == (int)BN_ANSI.NYA) {
 					charsANSI[i - 1] = BN_ANSI.SHA_HASANT_NYA;
@@ -783,7 +782,7 @@ public class BanglaANSI : MonoBehaviour
 					skipCount = 1;
 				} else if ((int)lastChar == (int)BN_ANSI.LA &&
 							(int)nextChar == (int)BN_ANSI.KA) {
-					charsANSI[i - 1] = BN_ANSI.SSA_HASANT_NYA;
+					charsANSI[i - 1] = BN_ANSI.LA_HASANT_KA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
 				} else if ((int)lastChar == (int)BN_ANSI.LA &&
@@ -915,7 +914,7 @@ public class BanglaANSI : MonoBehaviour
 			}
 		}
 
-		for (int i = 0; i < charsANSI.Count; i++) {
+		for (int i = 1; i < charsANSI.Count; i++) {
 			BN_ANSI curChar = charsANSI[i];
 			BN_ANSI lastChar = i > 0 ? charsANSI[i - 1] : BN_ANSI.SPACE;
 			BN_ANSI lastChar2 = i > 1 ? charsANSI[i - 2] : BN_ANSI.SPACE;
@@ -978,6 +977,10 @@ public class BanglaANSI : MonoBehaviour
 
 			if (ansiCode == BN_ANSI.REF) {
 				if (i < charsANSI.Count - 1) {
+					if (i < charsANSI.Count - 2 && ansiVowelChars.Contains(charsANSI[i + 1])) {
+						returnText += (char)charsANSI[i + 1];
+						i++;
+					}
 					BN_ANSI nextChar = charsANSI[i + 1];
 					charsANSI[i + 1] = ansiCode;
 					charsANSI[i] = nextChar;

@@ -104,6 +104,8 @@ public class MenuTests : GameTest
 		Assert.Equal("c‡¶", BanglaANSI.UnicodeToANSI("পক্ষে", false));
 		Assert.Equal("‡cÖg", BanglaANSI.UnicodeToANSI("প্রেম", false));
 		Assert.Equal("Kg©", BanglaANSI.UnicodeToANSI("কর্ম", false));
+		Assert.Equal("K‡g©", BanglaANSI.UnicodeToANSI("কর্মে", false));
+		Assert.Equal("OŒ", BanglaANSI.UnicodeToANSI("ঙ্ক্র", false));
 		Assert.Equal("১২:৩০", BanglaANSI.ASCIItoUnicodeDigits("12:30"));
 	}
 
