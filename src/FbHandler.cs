@@ -198,6 +198,7 @@ public class FbHandler : MonoBehaviour
             }
             else
             {
+                instance.fbLoginInitialized = false;
                 FB.Logout();
             }
             return;
@@ -238,6 +239,7 @@ public class FbHandler : MonoBehaviour
             }
             else
             {
+                instance.fbLoginInitialized = false;
                 FB.Logout();
             }
             return;
@@ -304,10 +306,12 @@ public class FbHandler : MonoBehaviour
 
         // Encode texture into PNG
         byte[] screenshot = tex.EncodeToPNG();
+        Destroy(tex);
 
         var wwwForm = new WWWForm();
         wwwForm.AddBinaryData("image", screenshot, "LudoFriends.png");
         wwwForm.AddField("message", imageShareMsg + ": https://apps.facebook.com/ludo_friends/");
+        FB.API("me/photos", Facebook.HttpMethod.POST, Callback, wwwForm);
 
         FB.Feed(string.Empty, "https://apps.facebook.com/ludo_friends", "Ludo Friends",
                   imageShareMsg,

@@ -97,14 +97,14 @@ public class LudoClient : LoadBalancingClient {
 			if (operationResponse.OperationCode == OperationCode.JoinRandomGame) {
 				OpCreateRoom(null, true, true, 4);
 			}
-			else {
+			else if (operationResponse.OperationCode == OperationCode.JoinGame) {
 				OpJoinRandomRoom();
 			}
 			return;
 		}
 		// the master assigns the colours in its first load, but that load's last ServerSync puts back the turn colour read
 		// before the board was saved (none): load the saved board once more, so Blue (the master) holds the first turn.
-		if (GameController.instance.SetBoardByCustomProperties(CurrentRoom.CustomProperties, false) && LocalPlayer.IsMasterClient) {
+		if (CurrentRoom != null && GameController.instance.SetBoardByCustomProperties(CurrentRoom.CustomProperties, false) && LocalPlayer.IsMasterClient) {
 			GameController.instance.SetBoardByCustomProperties(CurrentRoom.CustomProperties, true);
 		}
 	}

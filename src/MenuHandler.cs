@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Parse;
 
@@ -105,9 +106,8 @@ public class MenuHandler : MonoBehaviour
 		myProfile.Coins = CoinStore.CoinCredit;
 		CoinStore.coinUpdatePending = 0;
 		myProfile.Save().ContinueWith(t => {
-			if (DataStatus == UserDataUpdateStatus.Updating) {
-				DataStatus = t.IsFaulted || t.IsCanceled ? UserDataUpdateStatus.NotUpdated : UserDataUpdateStatus.Updated;
-			}
+			// only if no change came meanwhile (the save may end on another thread)
+			Interlocked.CompareExchange(ref DataStatus, t.IsFaulted || t.IsCanceled ? UserDataUpdateStatus.NotUpdated : UserDataUpdateStatus.Updated, UserDataUpdateStatus.Updating);
 		}, TaskContinuationOptions.ExecuteSynchronously);
 	}
 
@@ -117,6 +117,10 @@ public class MenuHandler : MonoBehaviour
 	{
 		string fbId = FB.UserId;
 		ParseObject.GetQuery("Leaderboard").WhereEqualTo("RegionCode", region.ToString()).WhereEqualTo("FbID", fbId).FindAsync().ContinueWith(t => {
+			if (t.IsFaulted || t.IsCanceled) {
+				Debug.LogError("Score not saved: " + (t.IsFaulted ? t.Exception.InnerException.Message : "cancelled"));
+				return;
+			}
 			ParseObject row = null;
 			foreach (ParseObject item in t.Result) {
 				row = item;

@@ -1,3 +1,5 @@
+using ExitGames.Client.Photon;
+using ExitGames.Client.Photon.LoadBalancing;
 using Xunit;
 using Player = StandIn.Player;
 
@@ -23,5 +25,6 @@ public class StartTests : GameTest
 		Assert.Equal(ePieceColor.Blue, gc.turnColor);
 		Assert.True(gc.GameClientInstance.IsMyTurn);
 		Assert.True(gc.GameClientInstance.CurrentRoom.CustomProperties["as"].ToString().Contains(GameController.strBotFbID));
+		new LudoClient().OnOperationResponse(new OperationResponse { ReturnCode = ErrorCode.Ok });	// an answer out of a room, as to an authentication
 	}
 }

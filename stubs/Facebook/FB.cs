@@ -109,14 +109,18 @@ public static class FB
 		return id;
 	}
 
-	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
+	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, WWWForm formData = null)
 	{
-		FBResult result = IsLoggedIn ? FbServer.Do(s => Answer(s, query.Split('?')[0].Replace("/v2.0/", "/").Trim('/').Split('/'), method)) : new FBResult(null, "An active access token must be used");
+		FBResult result = IsLoggedIn ? FbServer.Do(s => Answer(s, query.Split('?')[0].Replace("/v2.0/", "/").Trim('/').Split('/'), method, formData)) : new FBResult(null, "An active access token must be used");
 		if (callback != null) callback(result ?? new FBResult(null, "Unknown path"));
 	}
 
-	static FBResult Answer(FbServer s, string[] path, HttpMethod method)
+	static FBResult Answer(FbServer s, string[] path, HttpMethod method, WWWForm formData)
 	{
+		if (path.Length == 2 && path[0] == "me" && path[1] == "photos" && method == HttpMethod.POST && formData != null) {
+			Posts.Add(formData.Field("message"));	// a photo posted to the user's album is recorded with its message, as a feed post is
+			return Result(new Dictionary<string, object> { { "id", UserId + "_" + Posts.Count } });
+		}
 		if (path.Length == 2 && path[1] == "picture" && method == HttpMethod.GET)
 			return new FBResult(null) { Texture = new Texture2D(128, 128) };
 		if (path.Length == 2 && path[0] == "me" && path[1] == "apprequests" && method == HttpMethod.GET)

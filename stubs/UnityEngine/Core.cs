@@ -334,7 +334,8 @@ namespace UnityEngine
 				Kill(go);
 				return;
 			}
-			Component c = (Component)obj;
+			Component c = obj as Component;
+			if (c == null) { obj.destroyed = true; return; }
 			if (c is Transform) return;
 			Disable(c);
 			c.destroyed = true;

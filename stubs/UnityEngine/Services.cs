@@ -356,6 +356,7 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { AddField(fieldName, Convert.ToBase64String(contents)); }
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
+		internal string Field(string fieldName) { string f = fields.Find(x => x.StartsWith(Uri.EscapeDataString(fieldName) + "=")); return f == null ? null : Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)); }
 	}
 
 	public class WWW
