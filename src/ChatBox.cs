@@ -66,6 +66,7 @@ public class ChatBox : MonoBehaviour {
 		{
 			txtChat += textInput.Text;
 			textData.text = textData.FormatText (txtChat);
+			textInput.Text = string.Empty;
 		}
 	}
 }

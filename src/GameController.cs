@@ -735,7 +735,7 @@ public class GameController : MonoBehaviour {
 			if(!calledByEvent){
 				int isSameUser =0;
 				for (int i=0; i<asPa.Length; i++) {
-					if (asPa[i].Equals(FB.UserId)) {
+					if (asPa[i].Split('-')[0].Equals(FB.UserId)) {
 						isSameUser++;
 					}	
 				}
@@ -1113,7 +1113,7 @@ public class GameController : MonoBehaviour {
 		}
 		SetBoardByCustomProperties(boardProps,true);
 
-		yield return new WaitForSeconds(1+Random.Range(1,2));
+		yield return new WaitForSeconds(1+Random.Range(1f,2f));
 		while (waitBotMove) {
 			yield return null;		
 		}
@@ -1549,7 +1549,7 @@ public class GameController : MonoBehaviour {
 			if (i+1 >= txt.Length) {
 				break;
 			}
-			txt = txt.Substring(0,i)+"\n"+txt.Substring(i+1);
+			txt = txt.Substring(0,i)+"\n"+txt.Substring(i);
 		}
 		string actualString = instance.textDebug.text + "\n" + txt;
 		textDebug.text = actualString.Substring(Mathf.Max(0,actualString.Length-textDebug.maxChars),Mathf.Min(actualString.Length,textDebug.maxChars));

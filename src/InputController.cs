@@ -69,6 +69,11 @@ public class InputController : MonoBehaviour
 						pcTouchIndex = i;
 						lastLeftPcTouchPositon = touch.position;
 					}
+					//process right touch
+					else if(touch.fingerId == 1)
+					{
+						pcRightTouchIndex = i;
+					}
 				}
 			}
 

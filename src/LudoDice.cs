@@ -157,7 +157,8 @@ public class LudoDice : MonoBehaviour {
 		GameController.instance.ShowDebugText ("FinishRoll");
 		isOnRoll = false;
 		if (numberToRoll <= diceRotation.Count) {
-			trDice.gameObject.transform.Rotate (diceRotation [(numberToRoll - 1)]);
+			LeanTween.cancel (trDice.gameObject);
+			trDice.gameObject.transform.eulerAngles = diceRotation [(numberToRoll - 1)];
 		}
 
 		if (GameController.soundEnabled) {

@@ -145,7 +145,7 @@ public class MapLevel : MonoBehaviour {
 		
 		if(allChildren != null)
 		{
-			for(int i=allChildren.Length-1; i >=0 ; i--)       
+			for(int i=allChildren.Length-1; i > 0 ; i--)       // [0] is the photo sprite itself
 			{
 				Destroy(allChildren[i].gameObject);
 			}

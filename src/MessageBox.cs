@@ -141,7 +141,7 @@ public class MessageBox : MonoBehaviour {
         string strTmp1 = string.Empty;
         while (ctr < allWords.Length) {
             strTmp1 += (0 < ctr ? " " : string.Empty) + allWords[ctr];
-            if (maxCharPerLine < strTmp1.Length) {
+            if (maxCharPerLine < strTmp1.Length && strTmp1.TrimStart(' ') != allWords[ctr]) {
                 strTmp1 = string.Empty;
                 strReturn += "\n";
             }

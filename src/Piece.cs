@@ -422,13 +422,13 @@ public class Piece : MonoBehaviour
 					if(GameController.soundEnabled && GameController.instance.GameClientInstance.IsMyTurn)
 					{
 						audio.PlayOneShot(acSpawn);
+					}
 
-						if(GameController.instance.GameClientInstance.IsMyTurn)
-						{
-							PiecePlace startPlace = GameController.instance.GetStartingPlace(pColor);
-							GameObject go = Instantiate(objHomeEffect, new Vector3(startPlace.transform.position.x, startPlace.transform.position.y, -0.2f), Quaternion.identity) as GameObject;
-							Destroy(go, 1f);
-						}
+					if(GameController.instance.GameClientInstance.IsMyTurn)
+					{
+						PiecePlace startPlace = GameController.instance.GetStartingPlace(pColor);
+						GameObject go = Instantiate(objHomeEffect, new Vector3(startPlace.transform.position.x, startPlace.transform.position.y, -0.2f), Quaternion.identity) as GameObject;
+						Destroy(go, 1f);
 					}
 
 					if(null != GameController.instance && GameController.instance.GameClientInstance != null && GameController.instance.GameClientInstance.IsMyTurn)

@@ -133,7 +133,7 @@ public class PiecePlace : MonoBehaviour
 		}
 
 		float divSize = PiecePlaceSize * 0.85f;
-		float firstX = -listPieces.Count/2f - (listPieces.Count%2 == 0 ? 0.5f : 0);
+		float firstX = -listPieces.Count/2f - 0.5f;
 
 		for(int i=0;i<listPieces.Count; i++)
 		{

@@ -29,7 +29,7 @@ public class PopupMenu : MonoBehaviour
 			if(!t.IsChildOf(thisTransform))
 			{
 				BoxCollider boxCollider = ob.GetComponent<BoxCollider>();
-				if(! listItemCanBeClicked.Contains(boxCollider))
+				if(! listItemCanBeClicked.Contains(boxCollider) && boxCollider.enabled)
 				{
 					listButtons.Add(boxCollider);
 					boxCollider.enabled = false;

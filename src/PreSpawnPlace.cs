@@ -66,8 +66,9 @@ public class PreSpawnPlace : MonoBehaviour
 			SideNotif.instance.SetData(fbUserName, null, true);
 			return;
 		}
-		FB.API(Util.GetPictureURL(id, 128, 128), Facebook.HttpMethod.GET, PictureCallback);
-		FB.API("/v2.0/" + id + "?fields=first_name", Facebook.HttpMethod.GET, NameCallback);
+		// an answer for a player who no longer holds this place is dropped
+		FB.API(Util.GetPictureURL(id, 128, 128), Facebook.HttpMethod.GET, r => { if (id.Equals(fbId)) PictureCallback(r); });
+		FB.API("/v2.0/" + id + "?fields=first_name", Facebook.HttpMethod.GET, r => { if (id.Equals(fbId)) NameCallback(r); });
 	}
 
 	void NameCallback(FBResult result)

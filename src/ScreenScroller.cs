@@ -32,9 +32,9 @@ public class ScreenScroller : MonoBehaviour
 		}
 		if(null == boxColl)
 		{
-			var screenxSize = (Screen.width * Camera.main.orthographicSize) / Screen.height;
+			var screenxSize = (Screen.width * orthoCam.orthographicSize) / Screen.height;
 
-			scrollArea = new Rect(-screenxSize, -Camera.main.orthographicSize, screenxSize * 2, Camera.main.orthographicSize * 2);
+			scrollArea = new Rect(-screenxSize, -orthoCam.orthographicSize, screenxSize * 2, orthoCam.orthographicSize * 2);
 
 			boxColl = gameObject.AddComponent<BoxCollider>();
 			boxColl.center = new Vector3(scrollArea.center.x, scrollArea.center.y, 50+transform.position.z);
@@ -83,8 +83,8 @@ public class ScreenScroller : MonoBehaviour
 	{
 		if(Input.touchCount < 2)
 		{
-			var screenPoint = Camera.main.ScreenToWorldPoint(new Vector3(InputController.mouseX, InputController.mouseY, Camera.main.nearClipPlane));
-			RaycastHit[] arrHits = Physics.RaycastAll(screenPoint, Camera.main.transform.forward, 100);
+			var screenPoint = orthoCam.ScreenToWorldPoint(new Vector3(InputController.mouseX, InputController.mouseY, orthoCam.nearClipPlane));
+			RaycastHit[] arrHits = Physics.RaycastAll(screenPoint, orthoCam.transform.forward, 100);
 			float distBoxFront = 100;
 			BoxCollider nearestBoxColl = null;
 			for (int i = 0; i < arrHits.Length; i++) {

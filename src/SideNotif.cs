@@ -105,13 +105,13 @@ public class SideNotif : MonoBehaviour
 	}
 	private void UpdatePhoto(Texture rTexture)
 	{
-		if (rTexture == null)
-			return;
-
 		if(null != lastMsgPhoto)
 		{
 			Destroy(lastMsgPhoto.gameObject);
 		}
+		if (rTexture == null)
+			return;
+
 		Vector3 sz = spritePhoto.GetBounds().size;
 		lastMsgPhoto = GameUtil.UserImageUpdated(rTexture, spritePhoto.gameObject, new Vector2(sz.x, sz.y));
 	}

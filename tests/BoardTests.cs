@@ -61,8 +61,10 @@ public class BoardTests : GameTest
 		Assert.True(b0.IsAtPlace(gc.GetStartingPlace(Blue)));
 		Assert.Equal(Blue, gc.turnColor);
 		Assert.True(gc.dice.canRoll);
-		Click("Dice");
-		Until(() => gc.moveAvailable, 3);
+		Assert.True(Player.Click("Dice"));
+		Wait(0.1f);
+		gc.dice.FinishRoll();	// as a move from the room ends a roll that is still turning
+		Assert.Equal(gc.dice.diceRotation[gc.diceNumToMove - 1], gc.dice.trDice.eulerAngles);
 		int r = gc.diceNumToMove;
 		Assert.InRange(r, 1, 6);
 		Click("Piece-Blue-0");
@@ -300,6 +302,7 @@ public class BoardTests : GameTest
 		Wait(1);
 		Assert.False(gc.emoSetter.gameObject.activeSelf);
 		Assert.True(gc.msgEmoHint == null || !gc.msgEmoHint.gameObject.activeSelf);
+		Assert.False(P(Red, 0).touchCollider.enabled);	// the hint gives back only what it took
 		Assert.Equal(eEmoId.Wink, Yard(Blue).emo.emoId);
 		Assert.Equal("Wink", Yard(Blue).emo.spriteEmo.CurrentSprite.name);
 		Until(() => gc.turnColor == Blue, 30);

@@ -146,6 +146,7 @@ public class MenuTests : GameTest
 		Dictionary<RegionCode, MapLevel> levels = ((MapLevel[])Object.FindObjectsOfType(typeof(MapLevel))).ToDictionary(l => l.code);
 		Assert.False(levels[RegionCode.StationHouseOfficer].spriteLock.gameObject.activeSelf);
 		Assert.True(levels[RegionCode.ChesaBunky].spriteLock.gameObject.activeSelf);
+		Assert.False(levels[RegionCode.WestAreaFirst].spritePhoto == null);	// the top scorer's picture replaces only the photo's old image
 		Click("Map-WestAreaFirst");
 		Assert.True(Shown("LbRow1: 1. Karim  90"));
 		Assert.True(Shown("LbRow2: 2. Player  30"));

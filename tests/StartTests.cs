@@ -13,6 +13,7 @@ public class StartTests : GameTest
 		Assert.True(Shown("You are not allowed to use this"));
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MenuHandler)));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuLoader)));
+		Assert.Equal("a\n verylongword", MessageBox.GetLinedMsg("a verylongword", 5));	// a word longer than a line gets a line of its own
 	}
 
 	[Fact]
