@@ -762,7 +762,7 @@ public class BanglaANSI : MonoBehaviour
 					skipCount = 1;
 				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
 							(int)nextChar == (int)BN_ANSI.PHA) {
-					charsANSI[i - 1] = BN_ANSI.SHA;
+					charsANSI[i - 1] = BN_ANSI.SHA;	// the font has no SHA-PHA glyph: the letters stay as they are
 					charsANSI[i] = BN_ANSI.HASANT;
 					skipCount = 0;
 				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
