@@ -118,7 +118,7 @@ public static class FB
 	static FBResult Answer(FbServer s, string[] path, HttpMethod method, WWWForm formData)
 	{
 		if (path.Length == 2 && path[0] == "me" && path[1] == "photos" && method == HttpMethod.POST && formData != null) {
-			Posts.Add(formData.Field("message"));	// a photo posted to the user's album is recorded with its message, as a feed post is
+			Posts.Add(WWWForm.Field(System.Text.Encoding.UTF8.GetString(formData.data), "message"));	// a photo posted to the user's album is recorded with its message, as a feed post is
 			return Result(new Dictionary<string, object> { { "id", UserId + "_" + Posts.Count } });
 		}
 		if (path.Length == 2 && path[1] == "picture" && method == HttpMethod.GET)

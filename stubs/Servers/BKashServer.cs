@@ -16,8 +16,7 @@ public static class BKashServer
 
 	static string Answer(string url, string body)
 	{
-		string reference = (body ?? "").Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2 && p[0] == "reference")
-			.Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).FirstOrDefault();
+		string reference = WWWForm.Field(body, "reference");
 		return Facebook.MiniJSON.Json.Serialize(payments.Where(p => p["reference"] == reference).ToList());
 	}
 

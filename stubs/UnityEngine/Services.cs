@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -356,7 +357,7 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { AddField(fieldName, Convert.ToBase64String(contents)); }
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
-		internal string Field(string fieldName) { string f = fields.Find(x => x.StartsWith(Uri.EscapeDataString(fieldName) + "=")); return f == null ? null : Uri.UnescapeDataString(f.Substring(f.IndexOf('=') + 1)); }
+		internal static string Field(string body, string fieldName) { return (body ?? "").Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2 && p[0] == fieldName).Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).FirstOrDefault(); }
 	}
 
 	public class WWW
