@@ -427,7 +427,7 @@ public class BanglaANSI : MonoBehaviour
 				break;
 			}
 
-			if (currentWord == 2509) {
+			if ((BN_UNICODE)currentWord == BN_UNICODE.HASANT) {
 				skipNext = true;
 			} else {
 				skipNext = false;
@@ -449,24 +449,24 @@ public class BanglaANSI : MonoBehaviour
 				BanglaANSI.PrintANSI(charsANSI);
 			}
 
-			if ((int)charsANSI[i] != (int)BN_ANSI.HASANT) {
-				if ((int)charsANSI[i] == (int)BN_ANSI.VOWEL_U) {
-					if ((int)lastChar == (int)BN_ANSI.GA) {
-						charsANSI[i - 1] = BN_ANSI.KA_HASANT_LA;
+			if (charsANSI[i] != BN_ANSI.HASANT) {
+				if (charsANSI[i] == BN_ANSI.VOWEL_U) {
+					if (lastChar == BN_ANSI.GA) {
+						charsANSI[i - 1] = BN_ANSI.GA_VOWEL_U;
 						charsANSI[i] = BN_ANSI.NONE;
 						continue;
-					} else if ((int)lastChar == (int)BN_ANSI.SHA) {
+					} else if (lastChar == BN_ANSI.SHA) {
 						charsANSI[i - 1] = BN_ANSI.SHA_VOWEL_U;
 						charsANSI[i] = BN_ANSI.NONE;
 						continue;
-					} else if ((int)lastChar == (int)BN_ANSI.HA) {
+					} else if (lastChar == BN_ANSI.HA) {
 						charsANSI[i - 1] = BN_ANSI.HA_VOWEL_U;
 						charsANSI[i] = BN_ANSI.NONE;
 						continue;
 					}
 				}
 			} else {
-				if ((int)lastChar == (int)BN_ANSI.RA) {
+				if (lastChar == BN_ANSI.RA) {
 					charsANSI[i - 1] = BN_ANSI.NONE;
 					charsANSI[i] = BN_ANSI.REF;
 					continue;
@@ -476,422 +476,422 @@ public class BanglaANSI : MonoBehaviour
 				BN_ANSI nextChar2 = i < charsANSI.Count - 3 ? charsANSI[i + 3] : BN_ANSI.NONE;
 
 				int skipCount = 0;
-				if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.SSA &&
-							(int)nextChar1 == (int)BN_ANSI.HASANT &&
-							(int)nextChar2 == (int)BN_ANSI.MA) {
+				if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.SSA &&
+							nextChar1 == BN_ANSI.HASANT &&
+							nextChar2 == BN_ANSI.MA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_SSA_HASANT_MA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 3;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.SSA &&
-							(int)nextChar1 == (int)BN_ANSI.HASANT &&
-							(int)nextChar2 == (int)BN_ANSI.NA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.SSA &&
+							nextChar1 == BN_ANSI.HASANT &&
+							nextChar2 == BN_ANSI.NA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_SSA;
 					charsANSI[i] = BN_ANSI.HASANT_NA_SIDE;
 					skipCount = 3;
-				} else if ((int)nextChar == (int)BN_ANSI.KA &&
-							(int)nextChar1 == (int)BN_ANSI.HASANT &&
-							(int)nextChar2 == (int)BN_ANSI.RA) {
+				} else if (nextChar == BN_ANSI.KA &&
+							nextChar1 == BN_ANSI.HASANT &&
+							nextChar2 == BN_ANSI.RA) {
 					charsANSI[i] = BN_ANSI.HASANT_KA_HASANT_RA;
 					skipCount = 3;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.TA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.TA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_TA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.RA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.RA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_RA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.SA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.SA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_SA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.KA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.KA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_KA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.SSA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.SSA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_SSA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.KA &&
-							(int)nextChar == (int)BN_ANSI.NA) {
+				} else if (lastChar == BN_ANSI.KA &&
+							nextChar == BN_ANSI.NA) {
 					charsANSI[i - 1] = BN_ANSI.KA_HASANT_NA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.GA &&
-							(int)nextChar == (int)BN_ANSI.DA) {
+				} else if (lastChar == BN_ANSI.GA &&
+							nextChar == BN_ANSI.DA) {
 					charsANSI[i - 1] = BN_ANSI.GA_HASANT_DA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.GA &&
-							(int)nextChar == (int)BN_ANSI.DHA) {
+				} else if (lastChar == BN_ANSI.GA &&
+							nextChar == BN_ANSI.DHA) {
 					charsANSI[i - 1] = BN_ANSI.GA_HASANT_DHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NGA &&
-							(int)nextChar == (int)BN_ANSI.KA) {
+				} else if (lastChar == BN_ANSI.NGA &&
+							nextChar == BN_ANSI.KA) {
 					charsANSI[i - 1] = BN_ANSI.NGA_HASANT_KA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NGA &&
-							(int)nextChar == (int)BN_ANSI.GA) {
+				} else if (lastChar == BN_ANSI.NGA &&
+							nextChar == BN_ANSI.GA) {
 					charsANSI[i - 1] = BN_ANSI.NGA_HASANT_GA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.JA &&
-							(int)nextChar == (int)BN_ANSI.JA) {
+				} else if (lastChar == BN_ANSI.JA &&
+							nextChar == BN_ANSI.JA) {
 					charsANSI[i - 1] = BN_ANSI.JA_HASANT_JA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.JA &&
-														(int)nextChar == (int)BN_ANSI.NYA) {
+				} else if (lastChar == BN_ANSI.JA &&
+														nextChar == BN_ANSI.NYA) {
 					charsANSI[i - 1] = BN_ANSI.JA_HASANT_NYA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.JA &&
-                    (int)nextChar == (int)BN_ANSI.JHA) {
+				} else if (lastChar == BN_ANSI.JA &&
+                    nextChar == BN_ANSI.JHA) {
 					charsANSI[i - 1] = BN_ANSI.JA_HASANT_JHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NYA &&
-							(int)nextChar == (int)BN_ANSI.CA) {
+				} else if (lastChar == BN_ANSI.NYA &&
+							nextChar == BN_ANSI.CA) {
 					charsANSI[i - 1] = BN_ANSI.NYA_HASANT_CA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NYA &&
-							(int)nextChar == (int)BN_ANSI.CHA) {
+				} else if (lastChar == BN_ANSI.NYA &&
+							nextChar == BN_ANSI.CHA) {
 					charsANSI[i - 1] = BN_ANSI.NYA_HASANT_CHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NYA &&
-							(int)nextChar == (int)BN_ANSI.JA) {
+				} else if (lastChar == BN_ANSI.NYA &&
+							nextChar == BN_ANSI.JA) {
 					charsANSI[i - 1] = BN_ANSI.NYA_HASANT_JA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NYA &&
-							(int)nextChar == (int)BN_ANSI.JHA) {
+				} else if (lastChar == BN_ANSI.NYA &&
+							nextChar == BN_ANSI.JHA) {
 					charsANSI[i - 1] = BN_ANSI.NYA_HASANT_JHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.TTA &&
-							(int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.TTA &&
+							nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.TTA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.DDA &&
-							(int)nextChar == (int)BN_ANSI.DDA) {
+				} else if (lastChar == BN_ANSI.DDA &&
+							nextChar == BN_ANSI.DDA) {
 					charsANSI[i - 1] = BN_ANSI.DDA_HASANT_DDA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NNA &&
-							(int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.NNA &&
+							nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.NNA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NNA &&
-							(int)nextChar == (int)BN_ANSI.TTHA) {
+				} else if (lastChar == BN_ANSI.NNA &&
+							nextChar == BN_ANSI.TTHA) {
 					charsANSI[i - 1] = BN_ANSI.NNA_HASANT_TTHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NNA &&
-							(int)nextChar == (int)BN_ANSI.DDA) {
+				} else if (lastChar == BN_ANSI.NNA &&
+							nextChar == BN_ANSI.DDA) {
 					charsANSI[i - 1] = BN_ANSI.NNA_HASANT_DDA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.TA &&
-							(int)nextChar == (int)BN_ANSI.TA) {
+				} else if (lastChar == BN_ANSI.TA &&
+							nextChar == BN_ANSI.TA) {
 					charsANSI[i - 1] = BN_ANSI.TA_HASANT_TA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.TA &&
-							(int)nextChar == (int)BN_ANSI.THA) {
+				} else if (lastChar == BN_ANSI.TA &&
+							nextChar == BN_ANSI.THA) {
 					charsANSI[i - 1] = BN_ANSI.TA_HASANT_THA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.TA &&
-							(int)nextChar == (int)BN_ANSI.MA) {
+				} else if (lastChar == BN_ANSI.TA &&
+							nextChar == BN_ANSI.MA) {
 					charsANSI[i - 1] = BN_ANSI.TA_HASANT_MA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.TA &&
-							(int)nextChar == (int)BN_ANSI.RA) {
+				} else if (lastChar == BN_ANSI.TA &&
+							nextChar == BN_ANSI.RA) {
 					charsANSI[i - 1] = BN_ANSI.TA_HASANT_RA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.DA &&
-							(int)nextChar == (int)BN_ANSI.DHA) {
+				} else if (lastChar == BN_ANSI.DA &&
+							nextChar == BN_ANSI.DHA) {
 					charsANSI[i - 1] = BN_ANSI.DA_HASANT_DHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.DA &&
-							(int)nextChar == (int)BN_ANSI.MA) {
+				} else if (lastChar == BN_ANSI.DA &&
+							nextChar == BN_ANSI.MA) {
 					charsANSI[i - 1] = BN_ANSI.DA_HASANT_MA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.DA &&
-							(int)nextChar == (int)BN_ANSI.DA) {
+				} else if (lastChar == BN_ANSI.DA &&
+							nextChar == BN_ANSI.DA) {
 					charsANSI[i - 1] = BN_ANSI.DA_HASANT_DA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.DA &&
-							(int)nextChar == (int)BN_ANSI.BA) {
+				} else if (lastChar == BN_ANSI.DA &&
+							nextChar == BN_ANSI.BA) {
 					charsANSI[i - 1] = BN_ANSI.DA_HASANT_BA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NA &&
-							(int)nextChar == (int)BN_ANSI.TTHA) {
+				} else if (lastChar == BN_ANSI.NA &&
+							nextChar == BN_ANSI.TTHA) {
 					charsANSI[i - 1] = BN_ANSI.NNA_HASANT_TTHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NA &&
-							(int)nextChar == (int)BN_ANSI.DDA) {
+				} else if (lastChar == BN_ANSI.NA &&
+							nextChar == BN_ANSI.DDA) {
 					charsANSI[i - 1] = BN_ANSI.NA_HASANT_DDA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NA &&
-                    (int)nextChar == (int)BN_ANSI.DHA) {
+				} else if (lastChar == BN_ANSI.NA &&
+                    nextChar == BN_ANSI.DHA) {
 					charsANSI[i - 1] = BN_ANSI.NA_HASANT_DHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.NA &&
-							(int)nextChar == (int)BN_ANSI.SA) {
+				} else if (lastChar == BN_ANSI.NA &&
+							nextChar == BN_ANSI.SA) {
 					charsANSI[i - 1] = BN_ANSI.NA_HASANT_SA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.PA &&
-							(int)nextChar == (int)BN_ANSI.PA) {
+				} else if (lastChar == BN_ANSI.PA &&
+							nextChar == BN_ANSI.PA) {
 					charsANSI[i - 1] = BN_ANSI.PA_HASANT_PA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.PA &&
-							(int)nextChar == (int)BN_ANSI.SA) {
+				} else if (lastChar == BN_ANSI.PA &&
+							nextChar == BN_ANSI.SA) {
 					charsANSI[i - 1] = BN_ANSI.PA_HASANT_SA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.PA &&
-                    (int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.PA &&
+                    nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.PA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.PA &&
-							(int)nextChar == (int)BN_ANSI.TA) {
+				} else if (lastChar == BN_ANSI.PA &&
+							nextChar == BN_ANSI.TA) {
 					charsANSI[i - 1] = BN_ANSI.PA_HASANT_TA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.DA &&
-							(int)nextChar == (int)BN_ANSI.JA) {
+				} else if (lastChar == BN_ANSI.DA &&
+							nextChar == BN_ANSI.JA) {
 					charsANSI[i - 1] = BN_ANSI.DA_HASANT_JA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.BA &&
-							(int)nextChar == (int)BN_ANSI.DA) {
+				} else if (lastChar == BN_ANSI.BA &&
+							nextChar == BN_ANSI.DA) {
 					charsANSI[i - 1] = BN_ANSI.BA_HASANT_DA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.BA &&
-							(int)nextChar == (int)BN_ANSI.DHA) {
+				} else if (lastChar == BN_ANSI.BA &&
+							nextChar == BN_ANSI.DHA) {
 					charsANSI[i - 1] = BN_ANSI.BA_HASANT_DHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.BHA &&
-							(int)nextChar == (int)BN_ANSI.RA) {
+				} else if (lastChar == BN_ANSI.BHA &&
+							nextChar == BN_ANSI.RA) {
 					charsANSI[i - 1] = BN_ANSI.BHA_HASANT_RA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.MA &&
-							(int)nextChar == (int)BN_ANSI.NA) {
+				} else if (lastChar == BN_ANSI.MA &&
+							nextChar == BN_ANSI.NA) {
 					charsANSI[i - 1] = BN_ANSI.MA_HASANT_NA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.MA &&
-							(int)nextChar == (int)BN_ANSI.PHA) {
+				} else if (lastChar == BN_ANSI.MA &&
+							nextChar == BN_ANSI.PHA) {
 					charsANSI[i - 1] = BN_ANSI.MA_HASANT_PHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SSA &&
-							(int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.SSA &&
+							nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.SSA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SSA &&
-							(int)nextChar == (int)BN_ANSI.TTHA) {
+				} else if (lastChar == BN_ANSI.SSA &&
+							nextChar == BN_ANSI.TTHA) {
 					charsANSI[i - 1] = BN_ANSI.SSA_HASANT_TTHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SA &&
-							(int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.SA &&
+							nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.SA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SA &&
-							(int)nextChar == (int)BN_ANSI.PHA) {
+				} else if (lastChar == BN_ANSI.SA &&
+							nextChar == BN_ANSI.PHA) {
 					charsANSI[i - 1] = BN_ANSI.SA_HASANT_PHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SA &&
-							(int)nextChar == (int)BN_ANSI.KHA) {
+				} else if (lastChar == BN_ANSI.SA &&
+							nextChar == BN_ANSI.KHA) {
 					charsANSI[i - 1] = BN_ANSI.SA_HASANT_KHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SA &&
-							(int)nextChar == (int)BN_ANSI.NA) {
+				} else if (lastChar == BN_ANSI.SA &&
+							nextChar == BN_ANSI.NA) {
 					charsANSI[i - 1] = BN_ANSI.SA_HASANT_NA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
-							(int)nextChar == (int)BN_ANSI.CA) {
+				} else if (lastChar == BN_ANSI.SHA &&
+							nextChar == BN_ANSI.CA) {
 					charsANSI[i - 1] = BN_ANSI.SHA_HASANT_CA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
-							(int)nextChar == (int)BN_ANSI.CHA) {
+				} else if (lastChar == BN_ANSI.SHA &&
+							nextChar == BN_ANSI.CHA) {
 					charsANSI[i - 1] = BN_ANSI.SHA_HASANT_CHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
-							(int)nextChar == (int)BN_ANSI.PHA) {
+				} else if (lastChar == BN_ANSI.SHA &&
+							nextChar == BN_ANSI.PHA) {
 					charsANSI[i - 1] = BN_ANSI.SHA;	// the font has no SHA-PHA glyph: the letters stay as they are
 					charsANSI[i] = BN_ANSI.HASANT;
 					skipCount = 0;
-				} else if ((int)lastChar == (int)BN_ANSI.SHA &&
-							(int)nextChar == (int)BN_ANSI.NYA) {
+				} else if (lastChar == BN_ANSI.SHA &&
+							nextChar == BN_ANSI.NYA) {
 					charsANSI[i - 1] = BN_ANSI.SHA_HASANT_NYA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.LA &&
-							(int)nextChar == (int)BN_ANSI.GA) {
+				} else if (lastChar == BN_ANSI.LA &&
+							nextChar == BN_ANSI.GA) {
 					charsANSI[i - 1] = BN_ANSI.LA_HASANT_GA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.LA &&
-							(int)nextChar == (int)BN_ANSI.TTA) {
+				} else if (lastChar == BN_ANSI.LA &&
+							nextChar == BN_ANSI.TTA) {
 					charsANSI[i - 1] = BN_ANSI.LA_HASANT_TTA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.LA &&
-							(int)nextChar == (int)BN_ANSI.KA) {
+				} else if (lastChar == BN_ANSI.LA &&
+							nextChar == BN_ANSI.KA) {
 					charsANSI[i - 1] = BN_ANSI.LA_HASANT_KA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.LA &&
-							(int)nextChar == (int)BN_ANSI.PA) {
+				} else if (lastChar == BN_ANSI.LA &&
+							nextChar == BN_ANSI.PA) {
 					charsANSI[i - 1] = BN_ANSI.LA_HASANT_PA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.LA &&
-							(int)nextChar == (int)BN_ANSI.PHA) {
+				} else if (lastChar == BN_ANSI.LA &&
+							nextChar == BN_ANSI.PHA) {
 					charsANSI[i - 1] = BN_ANSI.LA_HASANT_PHA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.LA &&
-							(int)nextChar == (int)BN_ANSI.DDA) {
+				} else if (lastChar == BN_ANSI.LA &&
+							nextChar == BN_ANSI.DDA) {
 					charsANSI[i - 1] = BN_ANSI.LA_HASANT_DDA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.HA &&
-							(int)nextChar == (int)BN_ANSI.VOCALIC_R) {
+				} else if (lastChar == BN_ANSI.HA &&
+							nextChar == BN_ANSI.VOCALIC_R) {
 					charsANSI[i - 1] = BN_ANSI.HA_HASANT_R;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.HA &&
-							(int)nextChar == (int)BN_ANSI.NA) {
+				} else if (lastChar == BN_ANSI.HA &&
+							nextChar == BN_ANSI.NA) {
 					charsANSI[i - 1] = BN_ANSI.HA_HASANT_NA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.HA &&
-							(int)nextChar == (int)BN_ANSI.NNA) {
+				} else if (lastChar == BN_ANSI.HA &&
+							nextChar == BN_ANSI.NNA) {
 					charsANSI[i - 1] = BN_ANSI.HA_HASANT_NA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.HA &&
-							(int)nextChar == (int)BN_ANSI.MA) {
+				} else if (lastChar == BN_ANSI.HA &&
+							nextChar == BN_ANSI.MA) {
 					charsANSI[i - 1] = BN_ANSI.HA_HASANT_MA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)lastChar == (int)BN_ANSI.RRA &&
-							(int)nextChar == (int)BN_ANSI.GA) {
+				} else if (lastChar == BN_ANSI.RRA &&
+							nextChar == BN_ANSI.GA) {
 					charsANSI[i - 1] = BN_ANSI.RRA_HASANT_GA;
 					charsANSI[i] = BN_ANSI.NONE;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.BA) {
+				} else if (nextChar == BN_ANSI.BA) {
 					charsANSI[i] = BN_ANSI.HASANT_BA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.MA) {
+				} else if (nextChar == BN_ANSI.MA) {
 					charsANSI[i] = BN_ANSI.HASANT_MA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.BHA) {
+				} else if (nextChar == BN_ANSI.BHA) {
 					charsANSI[i] = BN_ANSI.HASANT_BHA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.LA) {
+				} else if (nextChar == BN_ANSI.LA) {
 					charsANSI[i] = BN_ANSI.HASANT_LA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.DHA) {
+				} else if (nextChar == BN_ANSI.DHA) {
 					charsANSI[i] = BN_ANSI.HASANT_DHA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.TA) {
+				} else if (nextChar == BN_ANSI.TA) {
 					charsANSI[i] = BN_ANSI.HASANT_TA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.KA) {
+				} else if (nextChar == BN_ANSI.KA) {
 					charsANSI[i] = BN_ANSI.HASANT_KA;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.NA) {
+				} else if (nextChar == BN_ANSI.NA) {
 					charsANSI[i] = BN_ANSI.HASANT_NA_SIDE;
 					skipCount = 1;
-				} else if ((int)nextChar == (int)BN_ANSI.YA) {
+				} else if (nextChar == BN_ANSI.YA) {
 					charsANSI[i] = BN_ANSI.HASANT_YA;
 					skipCount = 1;
-				} else if ((int)nextChar1 == (int)BN_ANSI.YA && ansiVowelChars.Contains(nextChar)) {
+				} else if (nextChar1 == BN_ANSI.YA && ansiVowelChars.Contains(nextChar)) {
 					charsANSI[i - 1] = nextChar;
 					charsANSI[i] = lastChar;
 					charsANSI[i + 1] = BN_ANSI.HASANT_YA;
 					charsANSI[i + 2] = BN_ANSI.NONE;
-				} else if ((int)nextChar == (int)BN_ANSI.RA) {
-					if ((int)lastChar == (int)BN_ANSI.PHA) {
+				} else if (nextChar == BN_ANSI.RA) {
+					if (lastChar == BN_ANSI.PHA) {
 						charsANSI[i] = BN_ANSI.HASANT_RA2;
 					} else {
 						charsANSI[i] = BN_ANSI.HASANT_RA;
 					}
 					skipCount = 1;
-				} else if ((int)nextChar1 == (int)BN_ANSI.RA && ansiVowelChars.Contains(nextChar)) {
+				} else if (nextChar1 == BN_ANSI.RA && ansiVowelChars.Contains(nextChar)) {
 					charsANSI[i - 1] = nextChar;
 					charsANSI[i] = lastChar;
-					if ((int)lastChar == (int)BN_ANSI.PHA) {
+					if (lastChar == BN_ANSI.PHA) {
 						charsANSI[i + 1] = BN_ANSI.HASANT_RA2;
 					} else {
 						charsANSI[i + 1] = BN_ANSI.HASANT_RA;
 					}
 					charsANSI[i + 2] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.NGA) {
+				} else if (lastChar == BN_ANSI.NGA) {
 					charsANSI[i - 1] = BN_ANSI.NGA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.NNA) {
+				} else if (lastChar == BN_ANSI.NNA) {
 					charsANSI[i - 1] = BN_ANSI.NNA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.MA) {
+				} else if (lastChar == BN_ANSI.MA) {
 					charsANSI[i - 1] = BN_ANSI.MA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.NA) {
+				} else if (lastChar == BN_ANSI.NA) {
 					charsANSI[i - 1] = BN_ANSI.NA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.SA) {
+				} else if (lastChar == BN_ANSI.SA) {
 					charsANSI[i - 1] = BN_ANSI.SA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.SSA) {
+				} else if (lastChar == BN_ANSI.SSA) {
 					charsANSI[i - 1] = BN_ANSI.SSA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
-				} else if ((int)lastChar == (int)BN_ANSI.DA) {
+				} else if (lastChar == BN_ANSI.DA) {
 					charsANSI[i - 1] = BN_ANSI.DA_HASANT;
 					charsANSI[i] = BN_ANSI.NONE;
 				}
@@ -909,7 +909,7 @@ public class BanglaANSI : MonoBehaviour
 		}
 
 		for (int i = charsANSI.Count - 1; i >= 0; i--) {
-			if ((int)charsANSI[i] == (int)BN_ANSI.NONE) {
+			if (charsANSI[i] == BN_ANSI.NONE) {
 				charsANSI.RemoveAt(i);
 			}
 		}
@@ -918,12 +918,12 @@ public class BanglaANSI : MonoBehaviour
 			BN_ANSI curChar = charsANSI[i];
 			BN_ANSI lastChar = i > 0 ? charsANSI[i - 1] : BN_ANSI.SPACE;
 			BN_ANSI lastChar2 = i > 1 ? charsANSI[i - 2] : BN_ANSI.SPACE;
-			if ((int)curChar == (int)BN_ANSI.NONE) {
+			if (curChar == BN_ANSI.NONE) {
 				continue;
 			}
 
 			bool hasComplexNumberAhead = i > 1 && ansiComplexNumEndPart.Contains(lastChar);
-			if ((int)curChar == (int)BN_ANSI.VOWEL_I) {
+			if (curChar == BN_ANSI.VOWEL_I) {
 				if (hasComplexNumberAhead) {
 					charsANSI[i - 2] = BN_ANSI.VOWEL_I;
 					charsANSI[i - 1] = lastChar2;
@@ -931,8 +931,8 @@ public class BanglaANSI : MonoBehaviour
 					charsANSI[i - 1] = BN_ANSI.VOWEL_I;
 				}
 				charsANSI[i] = lastChar;
-			} else if ((int)curChar == (int)BN_ANSI.VOWEL_E) {
-				if ((int)lastChar2 == (int)BN_ANSI.SPACE) {
+			} else if (curChar == BN_ANSI.VOWEL_E) {
+				if (lastChar2 == BN_ANSI.SPACE) {
 					if (hasComplexNumberAhead) {
 						charsANSI[i - 2] = BN_ANSI.VOWEL_E_START;
 						charsANSI[i - 1] = lastChar2;
@@ -948,8 +948,8 @@ public class BanglaANSI : MonoBehaviour
 					}
 				}
 				charsANSI[i] = lastChar;
-			} else if ((int)curChar == (int)BN_ANSI.VOWEL_AI) {
-				if ((int)lastChar2 == (int)BN_ANSI.SPACE) {
+			} else if (curChar == BN_ANSI.VOWEL_AI) {
+				if (lastChar2 == BN_ANSI.SPACE) {
 					if (hasComplexNumberAhead) {
 						charsANSI[i - 2] = BN_ANSI.VOWEL_AI_START;
 						charsANSI[i - 1] = lastChar2;
@@ -971,7 +971,7 @@ public class BanglaANSI : MonoBehaviour
 		string returnText = string.Empty;
 		for (int i = 0; i < charsANSI.Count; i++) {
 			BN_ANSI ansiCode = charsANSI[i];
-			if ((int)ansiCode == (int)BN_ANSI.NONE) {
+			if (ansiCode == BN_ANSI.NONE) {
 				continue;
 			}
 
@@ -1000,7 +1000,7 @@ public class BanglaANSI : MonoBehaviour
 	public static string ASCIItoUnicodeDigits(string strNumber)
 	{
 		for (int i = 0; i < 10; i++) {
-			strNumber = strNumber.Replace((char)(48 + i), (char)(int)numBangla[i]);
+			strNumber = strNumber.Replace((char)(48 + i), (char)numBangla[i]);
 		}
 
 		return strNumber;
