@@ -655,7 +655,7 @@ public class GameController : MonoBehaviour {
 					score+= listSpawners[i].listPieces[j].movedPlace;
 				}
 			}
-			InGameLeaderboard.instance.UpdateSore(listSpawners[i].pColor,score); 
+			InGameLeaderboard.instance.UpdateScore(listSpawners[i].pColor,score); 
 			if (score> scoreEnoughToDeclareWinner) {
 				if (GameClientInstance.CurrentRoom.IsOpen) {
 					CloseRoom();

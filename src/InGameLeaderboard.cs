@@ -11,7 +11,7 @@ public class InGameLeaderboard : MonoBehaviour
 		instance = this;
 	}
 
-	public void UpdateSore(ePieceColor pColor, int score)
+	public void UpdateScore(ePieceColor pColor, int score)
 	{
 		scores[(int)pColor] = score;
 		LocalTextSetter.ShowLocalizedText(textScores[(int)pColor], score.ToString());
