@@ -28,7 +28,7 @@ public class MapLevel : MonoBehaviour {
 
 	// Use this for initialization
 	void Awake () {
-		menuHandler = (MenuHandler)MonoBehaviour.FindObjectOfType (typeof (MenuHandler)) as MenuHandler;
+		menuHandler = MonoBehaviour.FindObjectOfType (typeof (MenuHandler)) as MenuHandler;
 		spritePhoto.gameObject.SetActive (listHighScorerFbIds.Count > 0);
 	}
 
@@ -69,8 +69,8 @@ public class MapLevel : MonoBehaviour {
 			} else {
 				IEnumerable<ParseObject> results = t.Result;
 				foreach (var obj in results) {
-					string curFbId = (string)obj.Get <string> ("FbID");
-					int curScore = (int)obj.Get <int> ("Score");
+					string curFbId = obj.Get <string> ("FbID");
+					int curScore = obj.Get <int> ("Score");
 					listHighScorerFbIds.Add (curFbId);
 					listHighScores.Add (curScore);
 				}
