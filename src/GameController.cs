@@ -859,7 +859,7 @@ public class GameController : MonoBehaviour {
 			UpdateTurnHighlight();
 		}
 		if (GameClientInstance.LocalPlayer.IsMasterClient) {
-			assignedPlayers[1]=strBotFbID+"-"+(0);
+			assignedPlayers[(int)ePieceColor.Red]=strBotFbID+"-"+(0);
 		}
 		if (!boardInitialized) {			
 			instance.InitializeBoard();
