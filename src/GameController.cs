@@ -106,7 +106,7 @@ public class GameController : MonoBehaviour {
 		diceNumToMove = numRolled;
 		dice.canRoll = false;
 		moveAvailable = true;
-		bool valueMovePossible=false;
+		bool validMovePossible=false;
 		bool noSpawned=false;
 		bool allHome =true;
 		for (int i=0; i<listSpawners.Count; i++) {
@@ -114,8 +114,8 @@ public class GameController : MonoBehaviour {
 				for (int j=0; j<listSpawners[i].listPieces.Count; j++) {
 					if(listSpawners[i].listPieces[j].IsSpawned()){
 						bool isValid=listSpawners[i].listPieces[j].CalculateMove(diceNumToMove);
-						if(!valueMovePossible && isValid){
-							valueMovePossible=true;
+						if(!validMovePossible && isValid){
+							validMovePossible=true;
 						}
 					}
 					if(!listSpawners[i].listPieces[j].IsSpawned()){
@@ -128,11 +128,11 @@ public class GameController : MonoBehaviour {
 			}
 		}
 		if (GameClientInstance.IsMyTurn) {
-			if(!valueMovePossible && diceNumToMove == 6  && noSpawned){
-				valueMovePossible=true;
+			if(!validMovePossible && diceNumToMove == 6  && noSpawned){
+				validMovePossible=true;
 			}
 			
-			if(!valueMovePossible || allHome){
+			if(!validMovePossible || allHome){
 				goButtonPass.SetActive(true);
 			}
 		}
@@ -679,7 +679,7 @@ public class GameController : MonoBehaviour {
 		if (listServerPieces.Count == 4) {
 			for (int i=0; i<4; i++) {
 				ePieceColor pColor = (ePieceColor)i;
-				string[] parts = listServerPieces[i].ToString().Split(';');
+				string[] parts = listServerPieces[i].Split(';');
 				for (int j=0; j<listSpawners.Count; j++) {
 					if(listSpawners[j].pColor == pColor){
 						for (int k=0; k<listSpawners[j].listPieces.Count && k<parts.Length; k++) {
@@ -1096,7 +1096,7 @@ public class GameController : MonoBehaviour {
 						}
 					}
 					else if(null!=nextPlace && !nextPlace.isSafe && listSpawners[i].listPieces[j].IsAtPlace(nextPlace)){
-						position=(byte)255;
+						position=255;
 					}
 					strRow+=position+";";
 				}
@@ -1200,7 +1200,7 @@ public class GameController : MonoBehaviour {
 					}
 				}
 			} else {
-				// show notification if waiting findinging opponent.
+				// show notification if waiting for an opponent.
 				if (GameClientInstance.CurrentRoom != null  && GameClientInstance.CurrentRoom.PlayerCount<2 && GameClientInstance.CurrentRoom.IsOpen) {
 					if (!bInvitePromptShown) {
 						if (invitePromptShowTime <= 0.0f) {
