@@ -75,8 +75,8 @@ public static class FB
 		string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "",
 		Dictionary<string, string[]> properties = null, FacebookDelegate callback = null)
 	{
-		Posts.Add(linkCaption);
-		if (callback != null) callback(Result(new Dictionary<string, object> { { "id", UserId + "_" + Posts.Count } }));
+		FBResult result = Post(linkCaption);
+		if (callback != null) callback(result);
 	}
 
 	public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null,
@@ -118,8 +118,7 @@ public static class FB
 	static FBResult Answer(FbServer s, string[] path, HttpMethod method, WWWForm formData)
 	{
 		if (path.Length == 2 && path[0] == "me" && path[1] == "photos" && method == HttpMethod.POST && formData != null) {
-			Posts.Add(WWWForm.Field(System.Text.Encoding.UTF8.GetString(formData.data), "message"));	// a photo posted to the user's album is recorded with its message, as a feed post is
-			return Result(new Dictionary<string, object> { { "id", UserId + "_" + Posts.Count } });
+			return Post(WWWForm.Field(System.Text.Encoding.UTF8.GetString(formData.data), "message"));	// a photo posted to the user's album is recorded with its message, as a feed post is
 		}
 		if (path.Length == 2 && path[1] == "picture" && method == HttpMethod.GET)
 			return new FBResult(null) { Texture = new Texture2D(128, 128) };
@@ -155,6 +154,12 @@ public static class FB
 			{ "message", r.Message },
 			{ "data", r.Data }
 		};
+	}
+
+	static FBResult Post(string message)
+	{
+		Posts.Add(message);
+		return Result(new Dictionary<string, object> { { "id", UserId + "_" + Posts.Count } });
 	}
 
 	static FBResult Result(object json)
